@@ -1,0 +1,10 @@
+namespace LorroBex
+{
+    class NetObj
+    {
+        public NetObj()
+        {
+
+        }
+    }
+}
