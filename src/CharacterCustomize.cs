@@ -6,7 +6,6 @@ namespace LorroBex
 {
     public class Entity
     {
-        public enum EntityType { Default, Enemy, Gamepad, KamikazeUnit, Unit, MovingStone, MovingFloor , BonusSpawnLocation, ShockBullet, P3, Outfox, Player, CNT };
 
         public string m_xStringID;
 

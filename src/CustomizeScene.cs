@@ -113,7 +113,7 @@ namespace LorroBex
             {
                 for (int i = 0; i < 4; ++i)
                 {
-                    if (cGame.m_axPlayerList[i].m_eTeam != Player.Team.NONE) m_axCharacterScene[i].xTriActiveState = CharacterScene.TriActiveState.Character;
+                    if (cGame.m_axPlayerList[i].m_eTeam != Player.eTeamType.None) m_axCharacterScene[i].xTriActiveState = CharacterScene.TriActiveState.Character;
                 }
 
                 if (!State.GetInstance().xMainMenuState.bTeamGame)

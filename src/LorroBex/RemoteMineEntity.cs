@@ -4,7 +4,6 @@ using Xen.Ex.Graphics2D;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xen.Graphics;
-using Xen.Graphics.ShaderSystem;
 
 namespace LorroBex
 {

@@ -1,14 +1,10 @@
 using Xen;
 using Xen.Camera;
 using Xen.Graphics;
-using Xen.Graphics.ShaderSystem;
-using Xen.Graphics.Data;
 using Xen.Ex.Geometry;
 using Xen.Ex.Graphics;
 using Xen.Ex.Graphics2D;
 using Xen.Ex.Material;
-using Xen.Ex.Scene;
-using Xen.Resources;   
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

@@ -1,14 +1,8 @@
 using System.Linq;
 
 using Xen;
-using Xen.Resources;
-using Xen.Graphics.Modifier;
-using Xen.Graphics.ShaderSystem;
 using Xen.Ex;
-using Xen.Ex.Scene;
 using Xen.Ex.Graphics;
-using Xen.Ex.Shaders;
-using Xen.Ex.Camera;
 using Xen.Ex.Material;
 
 using Microsoft.Xna.Framework;

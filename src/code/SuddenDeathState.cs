@@ -1,12 +1,8 @@
 using Xen;
 using Xen.Camera;
-using Xen.Ex.Camera;
 using Xen.Ex.Graphics;
 using Xen.Ex.Graphics2D;
-using Xen.Ex.Input;
-using Xen.Graphics2D;
 using Xen.Input;
-using Xen.Input.Standard;
 using Xen.Ex.Graphics.Content;
 
 namespace LorroBex

@@ -5,8 +5,6 @@ using Xen;
 using Xen.Input;
 using Xen.Input.State;
 using Xen.Graphics;
-using Xen.Graphics.State;
-using Xen.Graphics.Modifier;
 using Xen.Ex.Graphics;
 
 namespace LorroBex

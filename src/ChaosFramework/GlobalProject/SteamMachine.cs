@@ -7,14 +7,12 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Xen.Graphics.View;
 using Xen.Graphics;
 using Xen.Camera;
 using Xen.Input;
 using Xen.Ex.Graphics2D;
 using Xen.Ex.Graphics;
 
-using Xen.Particles;
 
 namespace LorroBex
 {

@@ -55,7 +55,7 @@ namespace LorroBex
 			m_vMinCollboxOriginal = p_vMinOffset;
 			m_vMaxCollboxOriginal = p_vMaxOffset;
 
-			if (m_xParent.eType == Entity.Type.Geometry)
+			if (m_xParent.eType == EntityType.Geometry)
 			{
 				m_vMinCollboxOriginal.Z -= 60.0f;
 				m_vMaxCollboxOriginal.Z += 60.0f;

@@ -8,7 +8,6 @@ using Xen.Input.State;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Graphics;
-using Xen.Graphics.State;
 
 namespace LorroBex
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Xen.Input.State;
-using PlayerIndex = Xen.Input.PlayerIndex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -10,7 +9,6 @@ using Microsoft.Xna.Framework.Input;
 using MCoreInput = Microsoft.Xna.Framework.Input;
 
 using Texture = Microsoft.Xna.Framework.Graphics.Texture2D;
-using Xen.Math;
 using Xen.Ex.Graphics2D;
 
 namespace LorroBex

@@ -13,8 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using MCoreInput = Microsoft.Xna.Framework.Input;
 
-using Xen.Math;
-using Xen.Graphics.Shader;
 using Texture = Microsoft.Xna.Framework.Graphics.Texture2D;
 using Xen.Input.State;
 

@@ -5,7 +5,6 @@ using Xen;
 using Xen.Camera;
 using Xen.Ex.Graphics;
 using Xen.Graphics;
-using Xen.Graphics.Shader;
 using MCoreInput = Microsoft.Xna.Framework.Input;
 
 namespace LorroBex

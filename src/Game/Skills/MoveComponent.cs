@@ -3,9 +3,6 @@ using Xen;
 using Xen.Ex.Graphics;
 using Xen.Graphics;
 using Xen.Camera;
-using Xen.Ex.Camera;
-using Xen.Camera.Controller;
-using Xen.Graphics.Light;
 using Xen.Ex.Graphics.Content;
 
 using Microsoft.Xna.Framework;
@@ -257,7 +254,7 @@ namespace LorroBex
             m_vAddVelocity.Z += fValue;
         }
 
-        public void MoveTo(Vector3 p_vToPosition, bool p_bStopWhenReached, bool p_bIgnoreActive)
+        public void MoveTo(Vector3 p_vToPosition, bool p_bStopWhenReached, bool p_bIgnoreActive = false)
         {
             if (m_bMoveToActive && !p_bIgnoreActive)
             {

@@ -2,9 +2,6 @@ using Xen;
 using Xen.Ex.Graphics;
 using Xen.Graphics;
 using Xen.Camera;
-using Xen.Ex.Camera;
-using Xen.Camera.Controller;
-using Xen.Graphics.Light;
 using Xen.Ex.Graphics.Content;
 
 namespace LorroBex

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Xen.Input.State;
-using Xen.Ex.Gamepad;
 using Xen.Ex.Graphics;
 
 namespace LorroBex

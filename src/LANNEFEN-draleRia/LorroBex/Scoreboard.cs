@@ -10,11 +10,9 @@ using Xen;
 
 using Xen.Camera;
 using Xen.Graphics;
-using Xen.Graphics.State;
 
 using Xen.Ex.Graphics;
 using Xen.Ex.Graphics2D;
-using Xen.Ex.Math;
 
 namespace LorroBex
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using Xen;
-using Xen.Ex.Audio;
 
 namespace LorroBex
 {

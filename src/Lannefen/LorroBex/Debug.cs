@@ -9,16 +9,11 @@ using Microsoft.Xna.Framework.Audio;
 using Xen;
 using Xen.Ex;
 using Xen.Camera;
-using Xen.Ex.Audio;
 using Xen.Ex.Graphics2D;
-using GeometricPrimitives;
 using Xen.Ex.Graphics;
-using Xen.Ex.Physics.Linear;
 using Xen.Ex.Geometry;
 using Xen.Ex.Graphics.Content;
-using Xen.Graphics.ShaderSystem;
 using Round = System.Int32;
-using Xen.Analytics.Profiling;
 using Xen.Ex.Graphics2D.Statistics;
 
 namespace LorroBex

@@ -9,9 +9,6 @@ namespace LorroBex
     using Xen.Ex.Graphics;
     using Xen.Ex.Graphics2D;
     using Xen.Graphics;
-    using Xen.Graphics3D;
-    using Xen.Graphics.State;
-    using Xen.Graphics.ShaderSystem;
 
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;

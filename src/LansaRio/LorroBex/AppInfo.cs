@@ -1,7 +1,5 @@
 using Xen;
 using Xen.Camera;
-using Xen.Graphics.View;
-using Xen.Graphics.ShaderSystem;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Xen.Ex.Graphics;
@@ -15,7 +13,7 @@ namespace LorroBex
     public enum EntityType
     {
         Player, Missile, RemoteMine, Ultimate, Melee, LevelPiece, LightDrone, Grabber, 
-        Stomper, StomperDeadly, SteamCloud, Default, Shield, PlayerRing, SteamMachine, Facelift, UltimateCollision
+        Stomper, StomperDeadly, SteamCloud, Default, Shield, PlayerRing, SteamMachine, Facelift, UltimateCollision, Globe, Hud, StaticColliderBox, Geometry
     }
 
     public enum LevelAlignment

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Xen;
 using Xen.Graphics;
 using Xen.Ex.Graphics2D;
-using Xen.Graphics.Shader;
 
 
 using Microsoft.Xna.Framework;

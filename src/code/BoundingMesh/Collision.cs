@@ -1,10 +1,6 @@
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.Modifier;
-using Xen.Graphics.ShaderSystem;
 using Xen.Camera;
-using Xen.Ex.Shaders;
-using Xen.Ex.Scene;
 using Xen.Ex.Graphics;
 using Microsoft.Xna.Framework;
 

@@ -1,10 +1,6 @@
 using Xen;
-using Xen.Graphics.Modifier;
-using Xen.Graphics.ShaderSystem;
-using Xen.Ex.Shaders;
 
 using Xen.Ex;
-using Xen.Ex.Scene;
 
 namespace LorroBex.Entities.Ability
 {

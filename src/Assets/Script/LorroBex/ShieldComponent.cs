@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Xen;
 using Xen.Graphics;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -3,12 +3,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.Modifier;
-using Xen.Graphics.State;
 using Xen.Input.State;
 using Xen.Ex.Geometry;
 using Xen.Ex.Graphics;
-using Xen.Graphics.ShaderSystem;
 
 namespace LorroBex
 {
@@ -93,7 +90,7 @@ namespace LorroBex
 			
 			m_xOwner.addState(null, LorroBex.Player.PlayerState.IMMOBILIZED, 0.5f);
 			
-			m_xOwner.Animation.PlayAnim((int)BitMojoVF.ULTIMATE_CAST);
+			m_xOwner.Animation.PlayAnim((int)AnimationComponent.Anim.ULTI);
 			m_xOwner.Animation.PlaybackSpeed = 1.8f;
 			
 			m_bIsActive = true;

@@ -10,12 +10,8 @@ namespace LorroBex
     using Microsoft.Xna.Framework.Media;
     using Xen.Camera;
     using Xen.Ex.Graphics;
-    using Xen.Ex.Marching;
     using Xen.Graphics;
-    using Xen.Graphics.ShaderSystem;
-    using Xen.Graphics.State;
     using Xen.Ex.Geometry;
-    using Xen.Ex.Physics;
     using Xen.Ex.Graphics2D;
     using Xen.Ex.Graphics.Content;
     using Xen;

@@ -2,15 +2,12 @@ using System;
 
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.ShaderSystem;
 using Xen.Input.State;
 using Xen.Camera;
 using Xen.Ex.Graphics;
 using Xen.Ex.Graphics2D;
 using Xen.Ex.Geometry;
 using Xen.Ex.Material;
-using Xen.Ex.Shaders;
-using Xen.Scripting;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

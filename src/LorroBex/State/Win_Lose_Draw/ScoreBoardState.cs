@@ -2,8 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.State;
-using Xen.Graphics.Modifier;
 using Xen.Camera;
 using Xen.Input;
 using Xen.Input.State;

@@ -4,7 +4,6 @@ using Xen;
 using Xen.Graphics;
 using Xen.Ex.Graphics2D;
 using Xen.Ex.Geometry;
-using Xen.Resources;
 
 namespace LorroBex
 {

@@ -3,7 +3,6 @@ using Xen;
 using Xen.Ex;
 using Xen.Graphics;
 using Xen.Camera;
-using Xen.Graphics.Shader;
 using global::Xen.Ex.Graphics2D;
 
 using Microsoft.Xna.Framework;

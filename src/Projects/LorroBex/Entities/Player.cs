@@ -7,15 +7,6 @@ using Xen.Camera;
 using Microsoft.Xna.Framework.Input;
 using Xen.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using LorroBex.HUD;
-using LorroBex.Generic_Entities;
-using LorroBex.Abilities;
-using LorroBex.GameLogic;
-using LorroBex.Components;
-using LorroBex.AbilityEntities;
-using LorroBex.Entities.RemoteMine;
-using LorroBex.Screens;
-using LorroBex.Components.Graphics;
 
 namespace LorroBex
 {
@@ -703,9 +694,9 @@ namespace LorroBex
                 if (m_xMove.AddVelocity == Vector3.Zero && !float.IsNaN(m_xMove.AddVelocity.X) && m_xMove.Velocity == Vector3.Zero)
                 {
                     if (m_xPlayerAbilityComponent.Missile.m_bCharge)
-                        this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.IdleMissileCharging, true);
+                        this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.SHOOT_IDLE, true);
                     else
-                        this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.Idle);
+                        this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.IDLE);
                 }
                 else
                 {
@@ -715,17 +706,17 @@ namespace LorroBex
                     if (fCrossValue >= fLowerRange)
                     {
                         if (m_xPlayerAbilityComponent.Missile.m_bCharge)
-                            m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunBackwardMissileCharging, true);
+                            m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.SHOOT_BACKWARD_RUN, true);
                         else
-                            m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunBackward);
+                            m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.BACKWARD_RUN);
                         
                     }
                     else if (fCrossValue <= -fLowerRange)
                     {
                         if (m_xPlayerAbilityComponent.Missile.m_bCharge)
-                            m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunForwardMissileCharging, true);
+                            m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.SHOOT_FORWARD_RUN, true);
                         else
-                            m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunForward);
+                            m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.FORWARD_RUN);
                        
                     }
                     else if (fCrossValue <= fLowerRange && fCrossValue >= -fLowerRange)
@@ -736,16 +727,16 @@ namespace LorroBex
                         if (fValue > 0f)
                         {
                             if (m_xPlayerAbilityComponent.Missile.m_bCharge)
-                                this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunRightMissileCharging, true);
+                                this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.SHOOT_RIGHT_RUN, true);
                             else
-                                this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunRight);
+                                this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.STRAFE_RIGHT);
                         }
                         else
                         {
                             if (m_xPlayerAbilityComponent.Missile.m_bCharge)
-                                this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunLeftMissileCharging, true);
+                                this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.SHOOT_LEFT_RUN, true);
                             else
-                                this.m_xAnimation.PlayLoopingAnim((int)PlayerAnimation.RunLeft);
+                                this.m_xAnimation.PlayLoopingAnim((int)AnimationComponent.Anim.STRAFE_LEFT);
                         }
 
                     }
@@ -819,7 +810,7 @@ namespace LorroBex
             Move.Speed = 33f;
             addState(null, PlayerState.KNOCKBACKED, -1f);
             addState(null, PlayerState.STUNNED, -1f);
-			m_xAnimation.PlayAnim((int)PlayerAnimation.Knockback);
+			m_xAnimation.PlayAnim((int)AnimationComponent.Anim.KNOCKBACK);
         }
         public void UpdStateRemoveConditions(UpdateState p_xState)
         {

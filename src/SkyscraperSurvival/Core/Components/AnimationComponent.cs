@@ -15,7 +15,6 @@ namespace LorroBex
 {
     using Xen;
     using Xen.Ex.Graphics;
-    using Xen.Ex.Graphics.Processor;
 
     public class AnimationComponent : Component
     {
@@ -70,7 +69,7 @@ namespace LorroBex
             m_fPlaybackSpeed = m_fOriginalPlaybackSpeed;        // set animation speed (t * PlaybackSpeed)
             if (m_xParent.Mesh != null)
             {
-                if (m_xParent.eType == Entity.ETEAM.PLAYER)
+                if (m_xParent.eType == EntityType.Player)
                     m_AnimController = m_xParent.Mesh.Model.GetAnimationController();
                 else
                     m_AnimController = m_xParent.Mesh.Model.GetAnimationController();
@@ -84,7 +83,7 @@ namespace LorroBex
             }
             if (m_AnimController != null)                                  // if animationController is set
             {
-                if (m_xParent.eType == Entity.ETEAM.PLAYER)
+                if (m_xParent.eType == EntityType.Player)
                 {
                     m_aiAnimations[Convert.ToInt32(AnimationComponent.Anim.FORWARD_RUN)] =                  //add all animation from the collada file
                     m_AnimController.AnimationIndex("Forward_Run");

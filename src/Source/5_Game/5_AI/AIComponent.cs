@@ -2,7 +2,6 @@ namespace LorroBex
 {
     using Xen.Ex.Graphics2D;
     using Xen.Input;
-    using Xen.InputOld;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Input;
     using Xen;
@@ -392,7 +391,7 @@ namespace LorroBex
         private bool FindTarget()
         {
             this.m_bGotTarget = false;
-            if (this.m_xPlayer.m_eTeam == Player.eTeamType.NotPlaying)
+            if (this.m_xPlayer.m_eTeam == Player.eTeamType.None)
             {
                 return false;
             }
@@ -400,7 +399,7 @@ namespace LorroBex
             float lowesthealth = 110f;
             for (int i = 0; i < 4; i++)
             {
-                if (cGame.m_axPlayerList[i] != this.m_xPlayer && !cGame.m_axPlayerList[i].m_bIsDead && cGame.m_axPlayerList[i].m_eTeam != Player.eTeamType.NotPlaying)
+                if (cGame.m_axPlayerList[i] != this.m_xPlayer && !cGame.m_axPlayerList[i].m_bIsDead && cGame.m_axPlayerList[i].m_eTeam != Player.eTeamType.None)
                 {
                     if (cGame.m_axPlayerList[i].m_eTeam == Player.eTeamType.Free4All || cGame.m_axPlayerList[i].m_eTeam != this.m_xPlayer.m_eTeam)
                     {

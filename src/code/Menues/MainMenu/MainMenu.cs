@@ -6,13 +6,7 @@ using Xen.Ex.Graphics;
 using Xen.Ex.Graphics.Content;
 using Xen.Ex.Graphics2D;
 using Xen.Ex.Material;
-using Xen.Ex.Scene;
 using Xen.Graphics;
-using Xen.Graphics.Effects;
-using Xen.Graphics.ShaderSystem;
-using Xen.Ex.Shaders;
-using Xen.Ex.Input;
-using Xen.Graphics2D;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

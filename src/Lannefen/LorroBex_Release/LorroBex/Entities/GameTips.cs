@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using Xen;
 using Xen.Graphics;
-using Xen.Graphics.ShaderSystem;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 

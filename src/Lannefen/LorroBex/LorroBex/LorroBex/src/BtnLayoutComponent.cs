@@ -3,7 +3,6 @@ namespace LorroBex
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using LorroBex.Animation;
 
     public class BtnLayoutComponent : Component
     {

@@ -6,7 +6,6 @@ namespace LorroBex
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Content;
-    using LorroBex.Animation;
 
     public class Dash : Ability
     {
@@ -115,7 +114,7 @@ namespace LorroBex
             m_xOwner.addState(null, Player.PlayerState.STUNNED, -1f);
             if (m_xOwner.Animation != null)
             {
-                m_xOwner.Animation.PlayAnim(AnimationEnums.AnimType.DASH);
+                m_xOwner.Animation.PlayAnim((int)AnimationComponent.Anim.DASH);
                 m_xOwner.Animation.PlaybackSpeed = 3f;
             }
 
