@@ -62,7 +62,7 @@ namespace Xen
 
 		internal T Load<T>(string p_sName)
 		{
-			string sPath = Path.Combine(RootDirectory, p_sName);
+			string sPath = Path.Combine(RootDirectory, p_sName.Replace('\\', '/').Replace("//", "/"));
 			object xAsset;
 			if (!s_xLoaded.TryGetValue(sPath + typeof(T).Name, out xAsset))
 			{
