@@ -14,7 +14,7 @@ namespace LorroBex.Tests
 	/// Tests hand their bodies to that thread and step frames with MonoGame's RunOneFrame; SDL's events
 	/// are pumped before each frame, as the game's own run loop does, so keys and pads reach the game.
 	/// </summary>
-	public class GameFixture : IDisposable
+	public partial class GameFixture : IDisposable
 	{
 		private readonly BlockingCollection<Action> m_axWork = new BlockingCollection<Action>();
 		private readonly Thread m_xThread;

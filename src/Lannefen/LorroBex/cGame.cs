@@ -262,6 +262,7 @@ namespace LorroBex
         protected override void Update(Xen.UpdateState state)
         {
             GamerServices.Update(gt);
+            LorroBex.cAudioManager.GetInstance().Update();
 
             try
             {
