@@ -180,7 +180,7 @@ namespace LorroBex
                         {
                             if (cGame.s_bTrial)
                             {
-                                if (cGame.GetNrOfPlayingPlayers() <= 1 && m_xCustomizeScene.m_axCharacterScene[i].xTriActiveState != CharacterScene.TriActiveState.Character)
+                                if (cGame.GetNrOfPlayingPlayers() <= 1 && m_xCustomizeScene.m_axCharacterScene[i].xTriActiveState != CharacterScene.TriActiveState.None)
                                 {
                                     m_xCustomizeScene.m_axCharacterScene[i].BtnSpinTriBoxNext = true;
                                     m_bInactive = false;
