@@ -27,6 +27,12 @@ namespace LorroBex.Tests
 		[DllImport("libSDL2-2.0.so.0")]
 		private static extern void SDL_JoystickClose(IntPtr p_xJoystick);
 		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_JoystickInstanceID(IntPtr p_xJoystick);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_JoystickGetDeviceInstanceID(int p_iDeviceIndex);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_NumJoysticks();
+		[DllImport("libSDL2-2.0.so.0")]
 		private static extern int SDL_JoystickSetVirtualButton(IntPtr p_xJoystick, int p_iButton, byte p_bValue);
 		[DllImport("libSDL2-2.0.so.0")]
 		private static extern int SDL_JoystickSetVirtualAxis(IntPtr p_xJoystick, int p_iAxis, short p_sValue);
@@ -35,7 +41,6 @@ namespace LorroBex.Tests
 		public class Pad
 		{
 			internal IntPtr m_xJoystick;
-			internal int m_iDevice;
 			public PlayerIndex Index;
 		}
 
@@ -46,19 +51,26 @@ namespace LorroBex.Tests
 			while (GamePad.GetState(eFree).IsConnected)
 				eFree++;
 			Pad xPad = new Pad();
-			xPad.m_iDevice = SDL_JoystickAttachVirtual(1, 6, 15, 0);
-			xPad.m_xJoystick = SDL_JoystickOpen(xPad.m_iDevice);
+			xPad.m_xJoystick = SDL_JoystickOpen(SDL_JoystickAttachVirtual(1, 6, 15, 0));
 			xPad.Index = eFree;
 			StepUntil(() => GamePad.GetState(eFree).IsConnected, 30);
 			Step(1);
 			return xPad;
 		}
 
-		/// <summary>Unplugs a pad (the last one plugged first) and steps until MonoGame shows it gone.</summary>
+		/// <summary>Unplugs a pad and steps until MonoGame shows it gone (nothing when it is already).</summary>
 		public void DisconnectPad(Pad p_xPad)
 		{
+			if (p_xPad.m_xJoystick == IntPtr.Zero)
+				return;
+			int iInstance = SDL_JoystickInstanceID(p_xPad.m_xJoystick);
 			SDL_JoystickClose(p_xPad.m_xJoystick);
-			SDL_JoystickDetachVirtual(p_xPad.m_iDevice);
+			p_xPad.m_xJoystick = IntPtr.Zero;
+			for (int i = 0; i < SDL_NumJoysticks(); i++)
+			{
+				if (SDL_JoystickGetDeviceInstanceID(i) == iInstance)
+					SDL_JoystickDetachVirtual(i);
+			}
 			StepUntil(() => !GamePad.GetState(p_xPad.Index).IsConnected, 30);
 			Step(1);
 		}
@@ -70,6 +82,27 @@ namespace LorroBex.Tests
 			Step(2);
 			SDL_JoystickSetVirtualButton(p_xPad.m_xJoystick, p_iButton, 0);
 			Step(2);
+		}
+
+		/// <summary>Holds a key down (through SDL's event queue) until KeyUp.</summary>
+		public void KeyDown(Keys p_eKey)
+		{
+			PushKey(0x300, p_eKey);
+			Step(1);
+		}
+
+		public void KeyUp(Keys p_eKey)
+		{
+			PushKey(0x301, p_eKey);
+			Step(1);
+		}
+
+		/// <summary>How many times the game asked MonoGame to end the program (cGame.Update -> Shutdown -> Exit;
+		/// the run loop would stop). Set it back to 0 to keep the shared game running.</summary>
+		public int ExitRequests
+		{
+			get { return (int)m_xPlatform.GetType().GetField("_isExiting", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(m_xPlatform); }
+			set { m_xPlatform.GetType().GetField("_isExiting", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m_xPlatform, value); }
 		}
 
 		/// <summary>Sets the left stick (x right, y up, -1..1) of a pad.</summary>
@@ -97,8 +130,10 @@ namespace LorroBex.Tests
 		/// <summary>Runs p_fSeconds of game time (updates of 1/60 s) without waiting for the clock.</summary>
 		public void FastForward(float p_fSeconds)
 		{
-			for (float f = 0f; f < p_fSeconds; f += 0.5f)
-				StepAhead(0.5f);
+			GameTime xTime = Private<GameTime>(Game, "_gameTime");
+			TimeSpan xEnd = xTime.TotalGameTime + TimeSpan.FromSeconds(p_fSeconds);
+			while (xTime.TotalGameTime < xEnd)
+				StepAhead(Math.Min(0.45f, (float)(xEnd - xTime.TotalGameTime).TotalSeconds));
 		}
 
 		/// <summary>As StepUntil, frame by frame, but without waiting for the clock; fails after
@@ -110,11 +145,42 @@ namespace LorroBex.Tests
 			Assert.True(p_xCondition(), "condition not reached in " + p_fMaxSeconds + " s");
 		}
 
-		/// <summary>Waits out the splash if it still shows; then the game must be at the main menu.</summary>
+		/// <summary>Waits out the splash if it still shows, and goes back to the main menu the player's way
+		/// (Escape in customise or gameplay, V = B in team options) if a test left the game elsewhere.</summary>
 		public void WaitForMainMenu()
 		{
-			StepUntil(() => GameState == State.GameState.MainMenu && !SplashScreen.s_IsSplashShowing, 60 * 10);
+			StepUntil(() => !SplashScreen.s_IsSplashShowing && GameState != State.GameState.None, 60 * 10);
+			if (GameState == State.GameState.CharacterCustomize || GameState == State.GameState.GamePlay)
+				Press(Keys.Escape);
+			else if (GameState == State.GameState.TeamOptions)
+				Press(Keys.V);
+			StepUntil(() => GameState == State.GameState.MainMenu, 10);
 			Step(2);
+		}
+
+		/// <summary>The main menu's buttons (iHoverIdx: 0 Start Game, 1 Tutorial, 2 Credits, 3 Quit/Purchase).</summary>
+		public static BtnMgr MainMenuButtons
+		{
+			get { return (BtnMgr)typeof(MainMenuState).GetField("xBtnMgr", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State.GetInstance().xMainMenuState); }
+		}
+
+		/// <summary>A private field of the game's object (what the screen shows of it).</summary>
+		public static T Private<T>(object p_xObject, string p_sField)
+		{
+			for (Type xType = p_xObject.GetType(); xType != null; xType = xType.BaseType)
+			{
+				FieldInfo xField = xType.GetField(p_sField, BindingFlags.NonPublic | BindingFlags.Instance);
+				if (xField != null)
+					return (T)xField.GetValue(p_xObject);
+			}
+			throw new ArgumentException(p_sField);
+		}
+
+		/// <summary>Moves the main menu's hover to button p_iButton with player one's arrow keys.</summary>
+		public void SelectMainMenuButton(int p_iButton)
+		{
+			while (MainMenuButtons.iHoverIdx != p_iButton)
+				Press(MainMenuButtons.iHoverIdx < p_iButton ? Keys.Down : Keys.Up);
 		}
 
 		/// <summary>Main menu -> team options: Start on p_xPad (Enter for player one's keys when null) on
@@ -123,9 +189,16 @@ namespace LorroBex.Tests
 		{
 			WaitForMainMenu();
 			if (p_xPad == null)
+			{
+				SelectMainMenuButton(0);
 				Press(Keys.Enter);
+			}
 			else
+			{
+				while (MainMenuButtons.iHoverIdx != 0)
+					PressPad(p_xPad, PAD_UP);
 				PressPad(p_xPad, PAD_START);
+			}
 			Assert.Equal(State.GameState.TeamOptions, GameState);
 		}
 
@@ -150,10 +223,18 @@ namespace LorroBex.Tests
 			CharacterScene xTribox = Tribox((int)p_xPad.Index);
 			for (int i = 0; i < 6 && xTribox.xTriActiveState != p_eStage; i++)
 			{
-				StepUntilFast(() => CharacterScene.bCustomizeSceneCameraDone && !xTribox.Move.bRotateToActive && !xTribox.Move.m_bMoveToActive, 5f);
+				WaitForTribox((int)p_xPad.Index);
 				PressPad(p_xPad, p_iButton);
 			}
 			Assert.Equal(p_eStage, xTribox.xTriActiveState);
+		}
+
+		/// <summary>Steps until the customise camera and player p_iPlayer's tribox have stopped moving (the box
+		/// takes input only then).</summary>
+		public void WaitForTribox(int p_iPlayer)
+		{
+			CharacterScene xTribox = Tribox(p_iPlayer);
+			StepUntilFast(() => CharacterScene.bCustomizeSceneCameraDone && !xTribox.Move.bRotateToActive && !xTribox.Move.m_bMoveToActive, 5f);
 		}
 
 		/// <summary>In customise: each pad's player turns its tribox to Ready, the bots ready themselves,
