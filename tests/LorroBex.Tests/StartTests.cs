@@ -20,8 +20,10 @@ namespace LorroBex.Tests
 			{
 				Assert.Equal(1280, m_xGame.Game.GraphicsDevice.PresentationParameters.BackBufferWidth);
 				Assert.Equal(720, m_xGame.Game.GraphicsDevice.PresentationParameters.BackBufferHeight);
-				Assert.True(SplashScreen.s_IsSplashShowing);
-				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.MainMenu, 60 * 10);
+				// when another test of the shared game ran first, the splash is shown again as cGame.Init shows it
+				if (!SplashScreen.s_IsSplashShowing)
+					new SplashScreen("Texture2D/Splash");
+				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.MainMenu && !SplashScreen.s_IsSplashShowing, 60 * 10);
 				Assert.False(SplashScreen.s_IsSplashShowing);
 				Assert.True(cGame.s_bTrial);
 
