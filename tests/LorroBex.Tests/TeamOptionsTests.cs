@@ -32,7 +32,7 @@ namespace LorroBex.Tests
 		}
 
 		[Fact]
-		public void YCyclesHumanComputerInactiveUpDownMovesAndBGoesBack()
+		public void YCyclesHumanComputerInactiveUpDownMovesNoTeamsInTrialAndBGoesBack()
 		{
 			m_xGame.Run(() =>
 			{
@@ -58,6 +58,11 @@ namespace LorroBex.Tests
 				Assert.Equal("Computer", SlotTexts()[2]);
 				m_xGame.Press(Keys.Up);
 				Assert.Equal(1, Slots.iHoverIdx);
+				// teams are for the full version only
+				float fX = Slots.s_axBtns[1].Position.X;
+				m_xGame.Press(Keys.Left);
+				m_xGame.Press(Keys.A);
+				Assert.Equal(fX, Slots.s_axBtns[1].Position.X);
 
 				m_xGame.Press(Keys.V);
 				Assert.Equal(State.GameState.MainMenu, GameFixture.GameState);
