@@ -423,7 +423,7 @@ namespace LorroBex
                         {
                             PlayerOne[(int)TextEnum.NewPoints].Position
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight);
-                            cGame.m_axPlayerList[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
+                            axSorted[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
                             
                             PlayerOne[(int)TextEnum.NewPoints].Text.SetText(GetNewPoints(position));
                         }
@@ -501,7 +501,7 @@ namespace LorroBex
                             PlayerTwo[(int)TextEnum.NewPoints].Position 
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             //Award NewPoints
-                            cGame.m_axPlayerList[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
+                            axSorted[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
                             PlayerTwo[(int)TextEnum.NewPoints].Text.SetText(GetNewPoints(position));
                         }
                     }
@@ -576,7 +576,7 @@ namespace LorroBex
                             PlayerThree[(int)TextEnum.NewPoints].Position 
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             //Award NewPoints
-                            cGame.m_axPlayerList[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
+                            axSorted[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
                             PlayerThree[(int)TextEnum.NewPoints].Text.SetText(GetNewPoints(position));
                         }
                     }
@@ -652,7 +652,7 @@ namespace LorroBex
                             PlayerFour[(int)TextEnum.NewPoints].Position 
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             //Award NewPoints
-                            cGame.m_axPlayerList[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
+                            axSorted[iCtr].xPlayerData.iAbilityPoints += GetNewPoints(position);
                             PlayerFour[(int)TextEnum.NewPoints].Text.SetText(GetNewPoints(position));
                         }
                     }
