@@ -1,0 +1,148 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework.Input;
+
+namespace LorroBex.Tests
+{
+	/// <summary>Reaching a match the way a player does, arranging kills through the game's own damage code,
+	/// and reading what the scoreboard, sudden death and end screen show.</summary>
+	public partial class GameFixture
+	{
+		public static Player P(int p_iIdx)
+		{
+			return cGame.m_axPlayerList[p_iIdx];
+		}
+
+		public void StepUntilState(State.GameState p_eState, int p_iMaxFrames)
+		{
+			StepUntil(() => State.GetGameState() == p_eState, p_iMaxFrames);
+		}
+
+		/// <summary>Waits for the main menu (splash, end screen); gameplay and customise are left with Back.</summary>
+		public void ToMainMenu()
+		{
+			for (int i = 0; i < 60 * 30 && State.GetGameState() != State.GameState.MainMenu; i++)
+			{
+				if (State.GetGameState() == State.GameState.GamePlay || State.GetGameState() == State.GameState.CharacterCustomize)
+					Press(Keys.Escape);
+				else
+					Step(1);
+			}
+			StepUntilState(State.GameState.MainMenu, 1);
+		}
+
+		/// <summary>The round time of GamePlayState (120 s in the game).</summary>
+		public static void SetRoundTime(float p_fSeconds)
+		{
+			typeof(GamePlayState).GetField("fRoundTime", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(State.GetInstance().xGamePlayState, p_fSeconds);
+		}
+
+		/// <summary>Main menu -> Start Game -> team options (A: player one has no pad, so the game makes him a bot;
+		/// A again starts) -> customise, where the bots ready themselves -> countdown -> the first round.
+		/// p_axTeamKeys are pressed in the team options first (arrows: D-pad).</summary>
+		public void StartBotMatch(params Keys[] p_aeTeamKeys)
+		{
+			ToMainMenu();
+			Press(Keys.Enter);
+			StepUntilState(State.GameState.TeamOptions, 10);
+			foreach (Keys eKey in p_aeTeamKeys)
+				Press(eKey);
+			Press(Keys.C);
+			Press(Keys.C);
+			StepUntilState(State.GameState.CharacterCustomize, 10);
+			StepUntilState(State.GameState.GamePlay, 60 * 15);
+		}
+
+		/// <summary>p_xKiller's melee hits p_xVictim until he dies (Player.HandleCollision: damage, the last hitter's kill).</summary>
+		public static void Kill(Player p_xKiller, Player p_xVictim)
+		{
+			while (!p_xVictim.m_bIsDead)
+			{
+				MeleeEntity xHit = new MeleeEntity(p_xKiller, p_xKiller.PlayerAbilityComponent.Melee.xMeleeData);
+				p_xVictim.HandleCollision(xHit);
+				xHit.Destroy();
+			}
+		}
+
+		/// <summary>The level's deadly stomper lands on p_xVictim (Player.HandleCollision).</summary>
+		public static void Stomp(Player p_xVictim)
+		{
+			object xLevel = typeof(GamePlayState).GetField("m_xLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State.GetInstance().xGamePlayState);
+			cLevelPieceStomper xStomper = ((cLevel)xLevel).m_levelPieceStomper;
+			p_xVictim.HandleCollision((Entity)typeof(cLevelPieceStomper).GetField("m_xDeadlyStomper", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(xStomper));
+		}
+
+		internal static Scoreboard Board()
+		{
+			return (Scoreboard)typeof(ScoreBoardState).GetField("m_xScoreBoard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(State.GetInstance().xScoreBoardState);
+		}
+
+		/// <summary>Column p_iText (Scoreboard.TextEnum) of the four rows, top to bottom.</summary>
+		public static string[] Column(int p_iText)
+		{
+			Scoreboard xBoard = Board();
+			return new[] { xBoard.PlayerOne[p_iText].Text.ToString(), xBoard.PlayerTwo[p_iText].Text.ToString(), xBoard.PlayerThree[p_iText].Text.ToString(), xBoard.PlayerFour[p_iText].Text.ToString() };
+		}
+
+		public static cText Text(object p_xOwner, string p_sField)
+		{
+			return (cText)p_xOwner.GetType().GetField(p_sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p_xOwner);
+		}
+
+		public void KeysDown(params Keys[] p_aeKeys)
+		{
+			foreach (Keys eKey in p_aeKeys)
+				PushKey(0x300, eKey);
+			Step(2);
+		}
+
+		public void KeysUp(params Keys[] p_aeKeys)
+		{
+			foreach (Keys eKey in p_aeKeys)
+				PushKey(0x301, eKey);
+			Step(2);
+		}
+
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_JoystickAttachVirtual(int p_iType, int p_iAxes, int p_iButtons, int p_iHats);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_JoystickDetachVirtual(int p_iDeviceIndex);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern IntPtr SDL_JoystickOpen(int p_iDeviceIndex);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern void SDL_JoystickClose(IntPtr p_xJoystick);
+		[DllImport("libSDL2-2.0.so.0")]
+		private static extern int SDL_JoystickSetVirtualButton(IntPtr p_xJoystick, int p_iButton, byte p_bValue);
+
+		public const int PAD_A = 0, PAD_BACK = 4, PAD_UP = 11;
+		private int m_iMatchPad = -1;
+		private IntPtr m_xMatchPad;
+
+		/// <summary>Plugs in a pad (SDL's virtual joystick); it becomes PlayerIndex.One.</summary>
+		public void PlugPad()
+		{
+			m_iMatchPad = SDL_JoystickAttachVirtual(1, 6, 15, 0);
+			m_xMatchPad = SDL_JoystickOpen(m_iMatchPad);
+			StepUntil(() => GamePad.GetState(0).IsConnected, 10);
+		}
+
+		public void UnplugPad()
+		{
+			if (m_iMatchPad < 0)
+				return;
+			SDL_JoystickClose(m_xMatchPad);
+			SDL_JoystickDetachVirtual(m_iMatchPad);
+			m_iMatchPad = -1;
+			StepUntil(() => !GamePad.GetState(0).IsConnected, 10);
+		}
+
+		public void PadPress(int p_iButton)
+		{
+			SDL_JoystickSetVirtualButton(m_xMatchPad, p_iButton, 1);
+			Step(2);
+			SDL_JoystickSetVirtualButton(m_xMatchPad, p_iButton, 0);
+			Step(2);
+		}
+	}
+}
