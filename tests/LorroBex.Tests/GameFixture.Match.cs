@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.Input;
@@ -87,7 +88,30 @@ namespace LorroBex.Tests
 
 		public static cText Text(object p_xOwner, string p_sField)
 		{
+			if (p_xOwner == null)
+				return null;
 			return (cText)p_xOwner.GetType().GetField(p_sField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(p_xOwner);
+		}
+
+		/// <summary>Notes p_xProbe's value at every update (a frame may run several when the machine lags) until the main menu.</summary>
+		public class Watch : Xen.IUpdate
+		{
+			public readonly List<string> Seen = new List<string>();
+			private readonly Func<string> m_xProbe;
+
+			public Watch(Func<string> p_xProbe)
+			{
+				m_xProbe = p_xProbe;
+				cGame.s_xUpdateMgr.Add(this);
+			}
+
+			public Xen.UpdateFrequency Update(Xen.UpdateState p_xState)
+			{
+				string sValue = m_xProbe();
+				if (Seen.Count == 0 || Seen[Seen.Count - 1] != sValue)
+					Seen.Add(sValue);
+				return State.GetGameState() == State.GameState.MainMenu ? Xen.UpdateFrequency.Terminate : Xen.UpdateFrequency.VideoRefreshRate;
+			}
 		}
 
 		public void KeysDown(params Keys[] p_aeKeys)

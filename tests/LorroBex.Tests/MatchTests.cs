@@ -116,10 +116,10 @@ namespace LorroBex.Tests
 					Assert.Equal(0, P(1).xPlayerData.iAbilityPoints);
 					Assert.True(P(1).PlayerAbilityComponent.Missile.iLevel > iBotMissile);
 					Assert.Equal(CharacterScene.TriActiveState.Ready, xCustomize.m_xCustomizeScene.m_axCharacterScene[1].xTriActiveState);
-					xCustomize.m_xCustomizeScene.fTimeToLiveTick = 58f;
-					m_xGame.Step(60);
-					Assert.Equal(State.GameState.CharacterCustomize, State.GetGameState());
-					m_xGame.StepUntilState(State.GameState.GamePlay, 60 * 2);
+					CustomizeScene xCustomizeScene = xCustomize.m_xCustomizeScene;
+					xCustomizeScene.fTimeToLiveTick = 58f;
+					m_xGame.StepUntilState(State.GameState.GamePlay, 60 * 3);
+					Assert.True(xCustomizeScene.fTimeToLiveTick >= 60f);
 
 					Assert.Equal(2, GamePlayState.iRoundCount);
 					Assert.Equal("Round 2 of 2", GameFixture.Text(State.GetInstance().xGamePlayState, "m_xRoundText").Text);
@@ -188,21 +188,22 @@ namespace LorroBex.Tests
 				try
 				{
 					PlayToSuddenDeath();
+					GameFixture.Watch xWatch = new GameFixture.Watch(() => State.GetGameState() == State.GameState.EndScreen ? "EndScreen " + (GameFixture.Text(EndScreenState.s_xWinner, "m_xWinnerText") == null ? "without winner" : "with winner") : State.GetGameState().ToString());
 					P(0).AddHealth(-10f);
 					P(1).AddHealth(-10f);
 					m_xGame.Step(1);
 					cText xDraw = GameFixture.Text(SuddenDeathState.s_xSuddenDeath, "m_xSDDrawText");
 					Assert.Equal("DRAW", xDraw.Text);
 					Assert.True(xDraw.bDraw);
-					m_xGame.StepUntilState(State.GameState.EndScreen, 60 * 6);
+					m_xGame.StepUntilState(State.GameState.MainMenu, 60 * 6);
+					m_xGame.Step(1);
+					Assert.Equal(new[] { "SuddenDeath", "EndScreen without winner", "MainMenu" }, xWatch.Seen);
 					Assert.Null(Winner.s_xPlayer);
-					Assert.Null(GameFixture.Text(EndScreenState.s_xWinner, "m_xWinnerText"));
 				}
 				finally
 				{
 					GameFixture.SetRoundTime(120f);
 				}
-				m_xGame.StepUntilState(State.GameState.MainMenu, 5);
 			});
 		}
 
@@ -220,9 +221,10 @@ namespace LorroBex.Tests
 					// players one and three Red (left), two and four Blue (right)
 					m_xGame.StartBotMatch(Keys.Left, Keys.Down, Keys.Right, Keys.Down, Keys.Left, Keys.Down, Keys.Right);
 					GameFixture.Kill(P(2), P(1));
-					m_xGame.StepUntilState(State.GameState.SuddenDeath, 60 * 15);
-					Assert.False(GameFixture.Text(SuddenDeathState.s_xSuddenDeath, "m_xSuddenDeathText").bDraw);
-					m_xGame.StepUntilState(State.GameState.EndScreen, 2);
+					GameFixture.Watch xWatch = new GameFixture.Watch(() => State.GetGameState() == State.GameState.SuddenDeath && SuddenDeathState.s_xSuddenDeath != null ? "SUDDEN DEATH shown: " + GameFixture.Text(SuddenDeathState.s_xSuddenDeath, "m_xSuddenDeathText").bDraw : State.GetGameState().ToString());
+					m_xGame.StepUntilState(State.GameState.EndScreen, 60 * 15);
+					m_xGame.Step(1);
+					Assert.Equal(new[] { "GamePlay", "ScoreBoard", "SUDDEN DEATH shown: False", "EndScreen" }, xWatch.Seen);
 					Assert.Same(P(2), Winner.s_xPlayer);
 					Assert.Equal("Team RED Wins!", GameFixture.Text(EndScreenState.s_xWinner, "m_xWinnerText").Text);
 					Assert.True(P(0).Enabled && P(2).Enabled && !P(1).Enabled && !P(3).Enabled);
