@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework.Input;
 
 namespace LorroBex.Tests
@@ -125,47 +124,6 @@ namespace LorroBex.Tests
 		{
 			foreach (Keys eKey in p_aeKeys)
 				PushKey(0x301, eKey);
-			Step(2);
-		}
-
-		[DllImport("libSDL2-2.0.so.0")]
-		private static extern int SDL_JoystickAttachVirtual(int p_iType, int p_iAxes, int p_iButtons, int p_iHats);
-		[DllImport("libSDL2-2.0.so.0")]
-		private static extern int SDL_JoystickDetachVirtual(int p_iDeviceIndex);
-		[DllImport("libSDL2-2.0.so.0")]
-		private static extern IntPtr SDL_JoystickOpen(int p_iDeviceIndex);
-		[DllImport("libSDL2-2.0.so.0")]
-		private static extern void SDL_JoystickClose(IntPtr p_xJoystick);
-		[DllImport("libSDL2-2.0.so.0")]
-		private static extern int SDL_JoystickSetVirtualButton(IntPtr p_xJoystick, int p_iButton, byte p_bValue);
-
-		public const int PAD_A = 0, PAD_BACK = 4, PAD_UP = 11;
-		private int m_iMatchPad = -1;
-		private IntPtr m_xMatchPad;
-
-		/// <summary>Plugs in a pad (SDL's virtual joystick); it becomes PlayerIndex.One.</summary>
-		public void PlugPad()
-		{
-			m_iMatchPad = SDL_JoystickAttachVirtual(1, 6, 15, 0);
-			m_xMatchPad = SDL_JoystickOpen(m_iMatchPad);
-			StepUntil(() => GamePad.GetState(0).IsConnected, 10);
-		}
-
-		public void UnplugPad()
-		{
-			if (m_iMatchPad < 0)
-				return;
-			SDL_JoystickClose(m_xMatchPad);
-			SDL_JoystickDetachVirtual(m_iMatchPad);
-			m_iMatchPad = -1;
-			StepUntil(() => !GamePad.GetState(0).IsConnected, 10);
-		}
-
-		public void PadPress(int p_iButton)
-		{
-			SDL_JoystickSetVirtualButton(m_xMatchPad, p_iButton, 1);
-			Step(2);
-			SDL_JoystickSetVirtualButton(m_xMatchPad, p_iButton, 0);
 			Step(2);
 		}
 	}

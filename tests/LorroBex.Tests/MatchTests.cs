@@ -81,19 +81,19 @@ namespace LorroBex.Tests
 			{
 				m_xGame.ToMainMenu();
 				Guide.IsTrialMode = false;
-				m_xGame.PlugPad();
+				GameFixture.Pad xPad = m_xGame.ConnectPad();
 				try
 				{
-					m_xGame.PadPress(GameFixture.PAD_A);
+					m_xGame.PressPad(xPad, GameFixture.PAD_A);
 					m_xGame.StepUntilState(State.GameState.TeamOptions, 10);
-					m_xGame.PadPress(GameFixture.PAD_A);
+					m_xGame.PressPad(xPad, GameFixture.PAD_A);
 					m_xGame.StepUntilState(State.GameState.CharacterCustomize, 10);
 					CharacterCustomizeState xCustomize = State.GetInstance().xCharacterCustomizeState;
 					CharacterScene xScene = xCustomize.m_xCustomizeScene.m_axCharacterScene[0];
 					for (int i = 0; i < 3; i++)
 					{
 						m_xGame.StepUntil(() => CharacterScene.bCustomizeSceneCameraDone && !xScene.Move.bRotateToActive, 60 * 5);
-						m_xGame.PadPress(GameFixture.PAD_A);
+						m_xGame.PressPad(xPad, GameFixture.PAD_A);
 					}
 					Assert.Equal(CharacterScene.TriActiveState.Ready, xScene.xTriActiveState);
 					m_xGame.StepUntilState(State.GameState.GamePlay, 60 * 10);
@@ -109,7 +109,7 @@ namespace LorroBex.Tests
 
 					m_xGame.StepUntil(() => xCustomize.m_xCustomizeScene.fTimeToLive == 60f, 60 * 5);
 					int iMelee = P(0).PlayerAbilityComponent.Melee.iLevel;
-					m_xGame.PadPress(GameFixture.PAD_UP);
+					m_xGame.PressPad(xPad, GameFixture.PAD_UP);
 					Assert.Equal(iMelee + 1, P(0).PlayerAbilityComponent.Melee.iLevel);
 					Assert.Equal(iPoints + 4, P(0).xPlayerData.iAbilityPoints);
 					// the bots spent theirs and are ready; the player is not, so the 60 s run out
@@ -130,8 +130,8 @@ namespace LorroBex.Tests
 				{
 					GameFixture.SetRoundTime(120f);
 					if (State.GetGameState() == State.GameState.GamePlay || State.GetGameState() == State.GameState.CharacterCustomize)
-						m_xGame.PadPress(GameFixture.PAD_BACK);
-					m_xGame.UnplugPad();
+						m_xGame.PressPad(xPad, GameFixture.PAD_BACK);
+					m_xGame.DisconnectPad(xPad);
 					Guide.IsTrialMode = true;
 				}
 				m_xGame.ToMainMenu();
