@@ -150,7 +150,7 @@ namespace LorroBex.Tests
 		}
 
 		[Fact]
-		public void GrenadeIsThrownDetonatedByASecondPressOrGoesOffByItself()
+		public void GrenadeIsThrownDetonatedByASecondPressOrGoesOffByItselfInEitherButtonLayout()
 		{
 			m_xGame.InRound(true, new[] { 2, 3 }, () =>
 			{
@@ -168,16 +168,28 @@ namespace LorroBex.Tests
 				Assert.True(KnockedBack(P2, 1350) > 0);
 				m_xGame.StepUntil(() => xMine.m_xRemoteMineEntity == null, 60);
 
-				// thrown and left alone, it goes off by itself once it has landed
+				// in the second button layout (picked in customise) the right shoulder fires the blaster and the right
+				// trigger throws the grenade; thrown and left alone, it goes off by itself once it has landed
 				m_xGame.Duel(600, xMine.Cooldown);
+				P1.BtnLayout.SetBtnLayout(1);
+				MissileEntity xShot = CameraHandler.xMissile;
 				m_xGame.PadPress(PadButton.RightShoulder);
+				m_xGame.StepUntil(() => CameraHandler.xMissile != xShot, 10);
+				m_xGame.Step(30);
+				Assert.Null(xMine.m_xRemoteMineEntity);
+				xShot = CameraHandler.xMissile;
+				m_xGame.PadTrigger(true, 1f);
+				m_xGame.Step(4);
+				m_xGame.PadTrigger(true, 0f);
 				m_xGame.StepUntil(() => xMine.m_xRemoteMineEntity != null, 30);
+				Assert.Same(xShot, CameraHandler.xMissile);
 				xEntity = xMine.m_xRemoteMineEntity;
 				m_xGame.StepUntil(() => xEntity.m_bPlantedOnGround, 120);
 				m_xGame.Seconds(xMine.xRemoteMineData.fSelfExplodeTime - 0.2f);
 				Assert.False(xEntity.m_bExploding);
 				m_xGame.StepUntil(() => xEntity.m_bExploding, 30);
 				m_xGame.StepUntil(() => xMine.m_xRemoteMineEntity == null, 60);
+				P1.BtnLayout.SetBtnLayout(0);
 			});
 		}
 

@@ -234,11 +234,6 @@ namespace LorroBex
                 BtnMeleeOnRelease = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.LeftShoulder.OnReleased;
                 BtnMeleeDownDuration = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.LeftShoulder.DownDuration;
 
-                BtnRemoteMineOnPress = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.RightShoulder.OnPressed && !BtnRemoteMineIsDown;
-                BtnRemoteMineOnRelease = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.RightShoulder.OnReleased && BtnRemoteMineIsDown;
-                BtnRemoteMineIsDown = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.RightShoulder.OnPressed;
-                BtnRemoteMineDownDuration = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.RightShoulder.DownDuration;
-
                 BtnUltiOnPress = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.A.OnPressed;
                 BtnUltiOnRelease = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.A.OnReleased;
                 BtnUltiDownDuration = p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.A.DownDuration;
