@@ -27,7 +27,7 @@ namespace LorroBex.Tests
 		}
 
 		[Fact]
-		public void ARoundOfBotsRunsOnGameTimeWithItsBannerTimeAndCountdownIntoTheScoreboard()
+		public void ARoundOfBotsRunsOnGameTimeWithItsBannerTimeAndCountdownIntoTheScoreboardAndTheFinalRound()
 		{
 			m_xGame.InRound(false, new int[0], () =>
 			{
@@ -82,6 +82,17 @@ namespace LorroBex.Tests
 				Assert.InRange(iFrame, 120 * 60 - 2, 120 * 60 + 2);
 				Assert.Equal(2, GamePlayState.iRoundCount);
 				Assert.Equal(-1, TimeLeft());
+
+				// after the scoreboard the bots spend the points it gave them, ready themselves, and the final round starts
+				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.CharacterCustomize, 60 * 20);
+				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.GamePlay, 60 * 20);
+				for (int i = 0; i < 4; i++)
+				{
+					Assert.Equal(0, P(i).xPlayerData.iAbilityPoints);
+					Assert.Equal(9, P(i).PlayerAbilityComponent.Missile.iLevel);
+				}
+				Assert.True(GameFixture.TextShown("FINAL ROUND"));
+				Assert.True(GameFixture.TextShown("Round 2 of 2"));
 			});
 		}
 
