@@ -115,7 +115,7 @@ namespace LorroBex.Tests
 			{
 				MeleeData xMelee = P1.PlayerAbilityComponent.Melee.xMeleeData;
 				m_xGame.Duel(150);
-				m_xGame.PadPress(PadButton.LeftShoulder);
+				m_xGame.PadPress(GameFixture.PAD_LB);
 				// the first blow and the combo's blows but the last two stun
 				for (int iHit = 1; iHit <= xMelee.iHits + 1; iHit++)
 				{
@@ -136,7 +136,7 @@ namespace LorroBex.Tests
 			{
 				DashData xDash = P1.PlayerAbilityComponent.Dash.xDashData;
 				m_xGame.Duel(400);
-				m_xGame.PadPress(PadButton.X);
+				m_xGame.PadPress(GameFixture.PAD_X);
 				m_xGame.StepUntil(() => P1.PlayerAbilityComponent.Dash.IsActive, 20);
 				m_xGame.StepUntil(() => !P1.PlayerAbilityComponent.Dash.IsActive, 60);
 				Assert.Equal(750 + xDash.fRange, P1.Transform.Position.X, 1);
@@ -156,12 +156,12 @@ namespace LorroBex.Tests
 			{
 				RemoteMine xMine = P1.PlayerAbilityComponent.RemoteMine;
 				m_xGame.Duel(600);
-				m_xGame.PadPress(PadButton.RightShoulder);
+				m_xGame.PadPress(GameFixture.PAD_RB);
 				m_xGame.StepUntil(() => xMine.m_xRemoteMineEntity != null, 30);
 				RemoteMineEntity xEntity = xMine.m_xRemoteMineEntity;
 				m_xGame.StepUntil(() => xEntity.Transform.Position.X > 1050, 60);
 				Assert.False(xEntity.m_bExploding);
-				m_xGame.PadPress(PadButton.RightShoulder);
+				m_xGame.PadPress(GameFixture.PAD_RB);
 				Assert.True(xEntity.m_bExploding);
 				m_xGame.StepUntil(() => P2.Health < 100, 20);
 				Assert.Equal(100 - xMine.xRemoteMineData.fDamage, P2.Health, 3);
@@ -173,7 +173,7 @@ namespace LorroBex.Tests
 				m_xGame.Duel(600, xMine.Cooldown);
 				P1.BtnLayout.SetBtnLayout(1);
 				MissileEntity xShot = CameraHandler.xMissile;
-				m_xGame.PadPress(PadButton.RightShoulder);
+				m_xGame.PadPress(GameFixture.PAD_RB);
 				m_xGame.StepUntil(() => CameraHandler.xMissile != xShot, 10);
 				m_xGame.Step(30);
 				Assert.Null(xMine.m_xRemoteMineEntity);
@@ -228,9 +228,9 @@ namespace LorroBex.Tests
 			m_xGame.InRound(true, new[] { 2, 3 }, () =>
 			{
 				m_xGame.Duel(600);
-				m_xGame.PadButtonDown(PadButton.A, true);
+				m_xGame.PadButtonDown(GameFixture.PAD_A, true);
 				m_xGame.Seconds(2f);
-				m_xGame.PadButtonDown(PadButton.A, false);
+				m_xGame.PadButtonDown(GameFixture.PAD_A, false);
 				m_xGame.Step(2);
 				float fHealthLost = 100 - P1.Health, fLannefen = P1.Lannefen;
 				// -5 health and +15 Lannefen a second with the round's level
@@ -250,18 +250,18 @@ namespace LorroBex.Tests
 				Ultimate xUltimate = P1.PlayerAbilityComponent.Ultimate;
 				m_xGame.Duel(250);
 				UltimateEntity xBefore = xUltimate.UltimateEntity;
-				m_xGame.PadPress(PadButton.B);
+				m_xGame.PadPress(GameFixture.PAD_B);
 				m_xGame.Seconds(1f);
 				Assert.Same(xBefore, xUltimate.UltimateEntity);
 				Assert.Equal(100f, P2.Health);
 
-				m_xGame.PadButtonDown(PadButton.A, true);
+				m_xGame.PadButtonDown(GameFixture.PAD_A, true);
 				m_xGame.StepUntil(() => P1.Lannefen >= 75, 60 * 6);
-				m_xGame.PadButtonDown(PadButton.A, false);
+				m_xGame.PadButtonDown(GameFixture.PAD_A, false);
 				m_xGame.Step(2);
 				float fLannefen = P1.Lannefen;
 				CameraHandler.CameraShake2 = false;
-				m_xGame.PadPress(PadButton.B);
+				m_xGame.PadPress(GameFixture.PAD_B);
 				m_xGame.StepUntil(() => xUltimate.UltimateEntity != xBefore, 60);
 				// all three rings reach a player this close: the whole damage, scaled by the Lannefen spent
 				m_xGame.StepUntil(() => P2.Health < 100, 10);

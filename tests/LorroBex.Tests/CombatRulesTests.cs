@@ -82,7 +82,7 @@ namespace LorroBex.Tests
 				P(1).Transform.Position = new Vector3(1350, 150, 0);
 				Fire();
 				m_xGame.StepUntil(() => P(1).Health < 100, 60);
-				m_xGame.Seconds(10.2f);
+				m_xGame.FastForward(10.2f);
 				OverTheEdge(P(1), 0.5f);
 				m_xGame.StepUntil(() => P(1).m_bIsDead, 90);
 				Assert.Equal(2, P(1).xPlayerData.iPlayerDeaths);

@@ -7,68 +7,52 @@ using Xunit;
 namespace LorroBex.Tests
 {
 	/// <summary>
-	/// Reaching gameplay the way a player does: main menu -> Start Game -> team options -> character
-	/// customise (bots ready themselves, then the 3 s countdown) -> GamePlay, and back to the main menu.
+	/// Gameplay tests' set-up on top of the menus' helpers (GameFixture.Menus.cs): a round reached the way a
+	/// player does (main menu -> team options -> customise -> countdown -> GamePlay) and left through Back.
 	/// </summary>
 	public partial class GameFixture
 	{
-		/// <summary>Waits for the main menu (the splash may still show on the first test).</summary>
-		public void ToMainMenu()
-		{
-			StepUntil(() => State.GetGameState() == State.GameState.MainMenu && !SplashScreen.s_IsSplashShowing, 60 * 15);
-			Step(2);
-		}
-
 		/// <summary>
-		/// From the main menu to a round of bots: Start Game, Y on player one's slot (Player1 -> Computer), Y on
-		/// each slot in p_aiInactive (Computer -> Inactive), A; the bots ready themselves in customise and the
-		/// countdown starts the round. With a pad connected, its A then takes player one over from his bot
-		/// (BtnLayoutComponent: A or Start joins), so the test drives him.
+		/// From the main menu to a round: Start Game; in team options Y on each slot in p_aiInactive (Computer ->
+		/// Inactive); with player one's pad connected he joins (A, his tribox to Ready) and touches the right stick
+		/// once the round is on, else Y makes his slot a computer too and A starts a round of bots.
 		/// </summary>
 		public void StartRound(params int[] p_aiInactive)
 		{
-			ToMainMenu();
-			PressStart();
-			Assert.Equal(State.GameState.TeamOptions, State.GetGameState());
-			PressButton(PadButton.Y, Keys.G);
+			GoToTeamOptions(PlayerPad);
+			if (!PadConnected)
+				Press(Keys.G);
 			int iHover = 0;
 			foreach (int iSlot in p_aiInactive)
 			{
 				for (; iHover < iSlot; iHover++)
-					PressButton(PadButton.DpadDown, Keys.Down);
-				PressButton(PadButton.Y, Keys.G);
+				{
+					if (PadConnected)
+						PressPad(PlayerPad, PAD_DOWN);
+					else
+						Press(Keys.Down);
+				}
+				if (PadConnected)
+					PressPad(PlayerPad, PAD_Y);
+				else
+					Press(Keys.G);
 			}
-			PressButton(PadButton.A, Keys.C);
-			Assert.Equal(State.GameState.CharacterCustomize, State.GetGameState());
-			StepUntil(() => State.GetGameState() == State.GameState.GamePlay, 60 * 25);
 			if (PadConnected)
 			{
-				PadPress(PadButton.A);
+				GoToCustomise(PlayerPad);
+				ReadyAllAndWaitForGamePlay(PlayerPad);
 				Assert.False(P(0).AI.bEnabled);
+				PadStick(true, 1, 0);
+				Step(2);
+				PadStick(true, 0, 0);
+				Step(1);
 			}
-		}
-
-		/// <summary>Player one's button: on the pad when one is connected, else the key.</summary>
-		public void PressButton(PadButton p_eButton, Keys p_eKey)
-		{
-			if (PadConnected)
-				PadPress(p_eButton);
 			else
-				Press(p_eKey);
-		}
-
-		/// <summary>Back (Escape, or the pad's Back) from gameplay or customise: the game's Restart path to the main menu.</summary>
-		public void BackToMainMenu()
-		{
-			PressButton(PadButton.Back, Keys.Escape);
-			Assert.Equal(State.GameState.MainMenu, State.GetGameState());
-			Step(2);
-		}
-
-		/// <summary>Start of player one: Enter, or the pad's Start.</summary>
-		public void PressStart()
-		{
-			PressButton(PadButton.Start, Keys.Enter);
+			{
+				Press(Keys.C);
+				Assert.Equal(State.GameState.CharacterCustomize, State.GetGameState());
+				StepUntilFast(() => State.GetGameState() == State.GameState.GamePlay, 25f);
+			}
 		}
 
 		/// <summary>
@@ -88,9 +72,9 @@ namespace LorroBex.Tests
 				}
 				finally
 				{
-					StepUntil(() => State.GetGameState() == State.GameState.GamePlay || State.GetGameState() == State.GameState.CharacterCustomize || State.GetGameState() == State.GameState.MainMenu, 60 * 20);
+					StepUntilFast(() => State.GetGameState() == State.GameState.GamePlay || State.GetGameState() == State.GameState.CharacterCustomize || State.GetGameState() == State.GameState.MainMenu, 20f);
 					if (State.GetGameState() != State.GameState.MainMenu)
-						BackToMainMenu();
+						BackToMainMenu(PlayerPad);
 					PadDisconnect();
 				}
 			});
@@ -107,7 +91,7 @@ namespace LorroBex.Tests
 			// what the bots left charging goes off when dropped (a blaster fires on release): let it fly away
 			StopBot(1);
 			P(0).DisableAllStatesSlashAbilities();
-			Seconds(1f);
+			FastForward(1f);
 			for (int i = 0; i < 2; i++)
 			{
 				P(i).Move.ResetAllValues();
@@ -121,7 +105,7 @@ namespace LorroBex.Tests
 			PadStick(true, 1, 0);
 			Step(3);
 			PadStick(true, 0, 0);
-			Seconds(p_fSeconds);
+			FastForward(p_fSeconds);
 			Assert.Equal(new Vector3(1, 0, 0), P(0).Aim.Transform.ForwardVector);
 			Assert.Equal(100f, P(1).Health);
 		}
@@ -155,6 +139,12 @@ namespace LorroBex.Tests
 			for (int i = 0; i < p_iMaxFrames && !p_xCondition(); i++)
 				Step(1);
 			Assert.True(p_xCondition(), "not reached in " + p_iMaxFrames + " frames: " + p_xSaw());
+		}
+
+		/// <summary>Game time since the game started, in seconds.</summary>
+		public double GameSeconds
+		{
+			get { return Private<GameTime>(Game, "_gameTime").TotalGameTime.TotalSeconds; }
 		}
 
 		/// <summary>Steps p_fSeconds of game time (60 frames a second).</summary>

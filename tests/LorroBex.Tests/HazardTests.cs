@@ -23,7 +23,7 @@ namespace LorroBex.Tests
 			{
 				m_xGame.Duel(600, 0f);
 				cLevelPieceStomper xStomper = GameFixture.Level.m_levelPieceStomper;
-				m_xGame.StepUntil(() => xStomper.CheckState(cLevelPieceStomper.State.TOWARDS), 60 * 12);
+				m_xGame.StepUntilFast(() => xStomper.CheckState(cLevelPieceStomper.State.TOWARDS), 12f);
 				// it comes down on one of the six middle tiles
 				Assert.InRange(xStomper.m_vLevelPieceToGrab.X, 1, 3);
 				Assert.InRange(xStomper.m_vLevelPieceToGrab.Y, 1, 2);
@@ -32,7 +32,7 @@ namespace LorroBex.Tests
 				P(0).Transform.Position = xTile.Transform.Position + new Vector3(0, 150, -500);
 				P(0).Health = 50;
 
-				m_xGame.StepUntil(() => P(1).m_bIsDead, 60 * 5);
+				m_xGame.StepUntilFast(() => P(1).m_bIsDead, 5f);
 				Assert.Equal(1, P(1).xPlayerData.iStompCount);
 				Assert.Equal(1, P(1).xPlayerData.iPlayerDeaths);
 				m_xGame.Step(2);
@@ -45,7 +45,7 @@ namespace LorroBex.Tests
 				m_xGame.Seconds(1f);
 				Assert.True(P(0).Health > 60f);
 				// then it carries the tile off
-				m_xGame.StepUntil(() => xTile.Transform.Position.Y > 1000, 60 * 8);
+				m_xGame.StepUntilFast(() => xTile.Transform.Position.Y > 1000, 8f);
 				Assert.True(xTile.IsGrabbed);
 			});
 		}
@@ -58,33 +58,33 @@ namespace LorroBex.Tests
 				// the respawning tile rolls for a steam machine: make it come up one
 				SteamMachine.s_iLevelPiecesNotSpawnedSteamMachineCount = 4;
 				cLevelPieceGrabber xGrabber = GameFixture.Level.m_levelPieceGrabber;
-				m_xGame.StepUntil(() => (xGrabber.m_State & cLevelPieceGrabber.State.TOWARDS) != 0, 60 * 7);
+				m_xGame.StepUntilFast(() => (xGrabber.m_State & cLevelPieceGrabber.State.TOWARDS) != 0, 7f);
 				int iX = (int)xGrabber.m_vLevelPieceToGrab.X, iY = (int)xGrabber.m_vLevelPieceToGrab.Y;
 				Assert.True((iX == 0 || iX == 4 || iY == 3) && !xGrabber.m_vLevelPieceToGrab.Equals(new Vector2(0, 3)) && !xGrabber.m_vLevelPieceToGrab.Equals(new Vector2(4, 3)));
 				cLevelPiece xTile = cLevel.g_xLevelPieces[iX][iY];
 				Vector3 vHome = xTile.m_vOriginalPosition;
 
 				// grabbed, carried out of the world, gone for ten seconds
-				m_xGame.StepUntil(() => (xGrabber.m_State & cLevelPieceGrabber.State.AWAY) != 0, 60 * 6);
+				m_xGame.StepUntilFast(() => (xGrabber.m_State & cLevelPieceGrabber.State.AWAY) != 0, 6f);
 				Assert.True(xTile.IsGrabbed);
-				m_xGame.StepUntil(() => !xTile.IsActive, 60 * 15);
+				m_xGame.StepUntilFast(() => !xTile.IsActive, 15f);
 				Assert.True(Vector3.Distance(vHome, xTile.Transform.Position) > 2000);
-				m_xGame.Seconds(cLevelPiece.m_fInactiveTick - 0.5f);
+				m_xGame.FastForward(cLevelPiece.m_fInactiveTick - 0.5f);
 				Assert.False(xTile.IsActive);
 
 				// then it rises from below with the facelift under it, and settles home
-				m_xGame.StepUntil(() => xTile.IsActive, 60);
+				m_xGame.StepUntilFast(() => xTile.IsActive, 1f);
 				Assert.NotNull(xTile.m_xFacelift);
 				Assert.True(xTile.Transform.Position.Y < -10000);
 				Assert.NotNull(xTile.m_xSteamMachine);
-				m_xGame.StepUntil(() => !xTile.IsGrabbed, 60 * 25);
+				m_xGame.StepUntilFast(() => !xTile.IsGrabbed, 25f);
 				Assert.Equal(vHome, xTile.Transform.Position);
 				Assert.Null(xTile.m_xFacelift);
 
 				// four seconds later the steam machine puffs steam that heals
 				SteamMachine xMachine = xTile.m_xSteamMachine;
 				System.Predicate<SteamCloud> xFromMachine = x => x.Transform != null && new Vector2(x.Transform.Position.X - xMachine.Transform.Position.X, x.Transform.Position.Z - xMachine.Transform.Position.Z).Length() < 50f;
-				m_xGame.Seconds(3.5f);
+				m_xGame.FastForward(3.5f);
 				Assert.False(SteamCloud.s_axSteamClouds.Exists(xFromMachine));
 				m_xGame.StepUntil(() => SteamCloud.s_axSteamClouds.Exists(xFromMachine), 60);
 				SteamCloud xCloud = SteamCloud.s_axSteamClouds.Find(xFromMachine);

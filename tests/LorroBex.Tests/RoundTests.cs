@@ -31,7 +31,7 @@ namespace LorroBex.Tests
 		{
 			m_xGame.InRound(false, new int[0], () =>
 			{
-				int iFrame = 0;
+				double fStart = m_xGame.GameSeconds;
 				// the 5 x 4 arena, the four at their spawns, the banner, the round and the time, the HUD, the trial's tips
 				Assert.Equal(5, cLevel.g_xLevelPieces.Length);
 				Assert.All(cLevel.g_xLevelPieces, x => Assert.Equal(4, x.Length));
@@ -46,7 +46,6 @@ namespace LorroBex.Tests
 				Vector3 vDrone = GameFixture.Level.m_xLevelMisc.lightDrone1.Transform.Position;
 
 				m_xGame.Step(60);
-				iFrame += 60;
 				Assert.True(GameFixture.TextShown("Tips are shown in trial version"));
 				Assert.NotEqual(vDrone, GameFixture.Level.m_xLevelMisc.lightDrone1.Transform.Position);
 				for (int i = 0; i < 4; i++)
@@ -58,34 +57,26 @@ namespace LorroBex.Tests
 					Assert.Equal(P(i).Health * 0.01f, xGui.m_xHealthBar.Percent, 2);
 				}
 
-				m_xGame.Step(3 * 60 - iFrame + 2);
-				iFrame = 3 * 60 + 2;
+				m_xGame.FastForward((float)(fStart + 3.05 - m_xGame.GameSeconds));
 				Assert.False(GameFixture.TextShown("ROUND 1"));
 				Assert.Equal(117, TimeLeft());
-
-				m_xGame.Step(60 * 60 + 30 - iFrame);
-				iFrame = 60 * 60 + 30;
+				m_xGame.FastForward((float)(fStart + 60.5 - m_xGame.GameSeconds));
 				Assert.Equal(60, TimeLeft());
 
 				// the last five seconds count down in the banner
-				m_xGame.Step(116 * 60 + 30 - iFrame);
-				iFrame = 116 * 60 + 30;
+				m_xGame.FastForward((float)(fStart + 116.5 - m_xGame.GameSeconds));
 				Assert.Equal(4, TimeLeft());
 				Assert.True(GameFixture.TextShown("4"));
 
-				while (State.GetGameState() == State.GameState.GamePlay && iFrame < 121 * 60)
-				{
-					m_xGame.Step(1);
-					iFrame++;
-				}
+				m_xGame.StepUntilFast(() => State.GetGameState() != State.GameState.GamePlay, 5f);
 				Assert.Equal(State.GameState.ScoreBoard, State.GetGameState());
-				Assert.InRange(iFrame, 120 * 60 - 2, 120 * 60 + 2);
+				Assert.InRange(m_xGame.GameSeconds - fStart, 119.95, 120.05);
 				Assert.Equal(2, GamePlayState.iRoundCount);
 				Assert.Equal(-1, TimeLeft());
 
 				// after the scoreboard the bots spend the points it gave them, ready themselves, and the final round starts
-				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.CharacterCustomize, 60 * 20);
-				m_xGame.StepUntil(() => State.GetGameState() == State.GameState.GamePlay, 60 * 20);
+				m_xGame.StepUntilFast(() => State.GetGameState() == State.GameState.CharacterCustomize, 20f);
+				m_xGame.StepUntilFast(() => State.GetGameState() == State.GameState.GamePlay, 20f);
 				for (int i = 0; i < 4; i++)
 				{
 					Assert.Equal(0, P(i).xPlayerData.iAbilityPoints);
@@ -121,7 +112,7 @@ namespace LorroBex.Tests
 				Assert.NotNull(xMusic);
 				m_xGame.Seconds(1f);
 
-				m_xGame.PadPress(PadButton.Start);
+				m_xGame.PadPress(GameFixture.PAD_START);
 				Assert.True(cGame.s_bPauseEnable);
 				Vector3 vBot = P(1).Transform.Position;
 				cText xTime = cText.s_axTexts.Find(x => x.Text.StartsWith("Time left: "));
@@ -133,7 +124,7 @@ namespace LorroBex.Tests
 				Assert.True(xMusic.IsPaused);
 				Assert.Equal(0f, P(1).Animation.AnimInstance.PlaybackSpeed);
 
-				m_xGame.PadPress(PadButton.Start);
+				m_xGame.PadPress(GameFixture.PAD_START);
 				Assert.False(cGame.s_bPauseEnable);
 				m_xGame.Seconds(1.5f);
 				Assert.NotEqual(vBot, P(1).Transform.Position);
@@ -148,19 +139,19 @@ namespace LorroBex.Tests
 				Focus(false);
 				Assert.True(cGame.s_bPauseEnable);
 				Focus(true);
-				m_xGame.PadPress(PadButton.Start);
+				m_xGame.PadPress(GameFixture.PAD_START);
 				Assert.False(cGame.s_bPauseEnable);
 
 				// player one's pad is unplugged
 				m_xGame.PadDisconnect();
 				Assert.True(cGame.s_bPauseEnable);
 				m_xGame.PadConnect();
-				m_xGame.PadPress(PadButton.Start);
+				m_xGame.PadPress(GameFixture.PAD_START);
 				Assert.False(cGame.s_bPauseEnable);
 
 				// Back, even while paused, leaves for the main menu
-				m_xGame.PadPress(PadButton.Start);
-				m_xGame.BackToMainMenu();
+				m_xGame.PadPress(GameFixture.PAD_START);
+				m_xGame.BackToMainMenu(m_xGame.PlayerPad);
 				Assert.False(cGame.s_bPauseEnable);
 				Assert.True(xMusic.IsStopped);
 			});
