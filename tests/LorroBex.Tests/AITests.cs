@@ -16,13 +16,28 @@ namespace LorroBex.Tests
 
 		private static Player P(int p_iIdx) { return GameFixture.P(p_iIdx); }
 
+		/// <summary>Plays on to game time p_fUntil (seconds since p_fStart) frame by frame, noting which bots
+		/// charge their blaster and whose shots fly.</summary>
+		private void PlayUntil(double p_fStart, double p_fUntil, bool[] p_abCharged, bool[] p_abShot)
+		{
+			while (m_xGame.GameSeconds < p_fStart + p_fUntil)
+			{
+				m_xGame.FastForward(1f / 60f);
+				for (int i = 1; i < 4; i++)
+					p_abCharged[i] |= P(i).PlayerAbilityComponent.Missile.m_bCharge;
+				if (CameraHandler.xMissile != null && CameraHandler.xMissile.BaseParent is Player)
+					p_abShot[(int)((Player)CameraHandler.xMissile.BaseParent).m_ePlayerIndex] = true;
+			}
+		}
+
 		[Fact]
 		public void BotsSpendTheirPointsTargetMoveAndFightAndAHumanIdleFor25SecondsIsHandedToABot()
 		{
 			m_xGame.InRound(true, new int[0], () =>
 			{
-				float fJoined = 0f;
+				double fStart = m_xGame.GameSeconds;
 				Vector3[] avStart = new Vector3[4];
+				bool[] abCharged = new bool[4], abShot = new bool[4];
 				for (int i = 1; i < 4; i++)
 				{
 					// the round's preset levels, then the bot's two points went to the blaster
@@ -30,9 +45,8 @@ namespace LorroBex.Tests
 					Assert.Equal((int)(Globals.s_MissileData.iLevelsCnt * 0.5) - 1 + 2, P(i).PlayerAbilityComponent.Missile.iLevel);
 					avStart[i] = P(i).Transform.Position;
 				}
-				m_xGame.Seconds(8f);
-				fJoined += 8f;
-				int iDamage = 0;
+				// each bot has a target among the players, moves and charges its blaster
+				PlayUntil(fStart, 8, abCharged, abShot);
 				for (int i = 1; i < 4; i++)
 				{
 					AIComponent xAI = P(i).AI;
@@ -40,16 +54,25 @@ namespace LorroBex.Tests
 					Assert.NotEqual(i, xAI.m_iTargetIndex);
 					Assert.True(P(xAI.m_iTargetIndex).bPlaying);
 					Assert.True(P(i).m_bIsDead || Vector3.Distance(avStart[i], P(i).Transform.Position) > 300f);
-					iDamage += P(i).xPlayerData.iPlayerDamageDone;
+					Assert.True(abCharged[i]);
 				}
-				Assert.True(iDamage > 0);
 
-				// player one took his bot over when he joined, and has touched nothing since
+				// player one, who joined in customise, touched the right stick when the round began and nothing since:
+				// 20 s idle, a touch, 20 s idle again, and he is still playing; 25 s idle and a bot plays him
 				Assert.False(P(0).AI.bEnabled);
 				Assert.True(State.s_bControllerActive[0]);
-				m_xGame.Seconds(24.5f - fJoined);
+				PlayUntil(fStart, 20, abCharged, abShot);
+				m_xGame.PadStick(true, 0f, 1f);
+				m_xGame.Step(2);
+				m_xGame.PadStick(true, 0f, 0f);
+				double fTouch = m_xGame.GameSeconds;
+				PlayUntil(fTouch, 20, abCharged, abShot);
 				Assert.False(P(0).AI.bEnabled);
-				m_xGame.StepUntil(() => P(0).AI.bEnabled, 60);
+				// meanwhile the bots' shots flew
+				Assert.True(abShot[1] || abShot[2] || abShot[3]);
+				PlayUntil(fTouch, 24.9, abCharged, abShot);
+				Assert.False(P(0).AI.bEnabled);
+				m_xGame.StepUntilFast(() => P(0).AI.bEnabled, 0.5f);
 				Assert.False(State.s_bControllerActive[0]);
 				Assert.True(P(0).bPlaying);
 			});

@@ -294,6 +294,7 @@ namespace LorroBex
                     StickAimX != 0f ||
                     StickAimY != 0f)
                 {
+                    m_fInactiveTimeTick = 0;
                     if (cGame.s_bTrial && cGame.GetNrOfPlayingPlayers() < 1)
                     {
                         m_fInactiveTimeTick = 0;
