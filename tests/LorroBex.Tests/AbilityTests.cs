@@ -20,7 +20,7 @@ namespace LorroBex.Tests
 		private static Player P1 { get { return GameFixture.P(0); } }
 		private static Player P2 { get { return GameFixture.P(1); } }
 
-		/// <summary>Right trigger held for p_iFrames, then let go: fires the blaster.</summary>
+		/// <summary>Right trigger held for p_iFrames, then let go: fires the blaster (it looks at the trigger 15 times a second).</summary>
 		private void Fire(int p_iFrames)
 		{
 			m_xGame.PadTrigger(true, 1f);
@@ -173,7 +173,9 @@ namespace LorroBex.Tests
 				m_xGame.Duel(600, xMine.Cooldown);
 				P1.BtnLayout.SetBtnLayout(1);
 				MissileEntity xShot = CameraHandler.xMissile;
-				m_xGame.PadPress(GameFixture.PAD_RB);
+				m_xGame.PadButtonDown(GameFixture.PAD_RB, true);
+				m_xGame.Step(6);
+				m_xGame.PadButtonDown(GameFixture.PAD_RB, false);
 				m_xGame.StepUntil(() => CameraHandler.xMissile != xShot, 10);
 				m_xGame.Step(30);
 				Assert.Null(xMine.m_xRemoteMineEntity);
