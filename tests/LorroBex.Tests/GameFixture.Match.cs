@@ -9,11 +9,6 @@ namespace LorroBex.Tests
 	/// and reading what the scoreboard, sudden death and end screen show.</summary>
 	public partial class GameFixture
 	{
-		public static Player P(int p_iIdx)
-		{
-			return cGame.m_axPlayerList[p_iIdx];
-		}
-
 		public void StepUntilState(State.GameState p_eState, int p_iMaxFrames)
 		{
 			StepUntil(() => State.GetGameState() == p_eState, p_iMaxFrames);
