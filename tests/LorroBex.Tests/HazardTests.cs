@@ -78,7 +78,9 @@ namespace LorroBex.Tests
 				Assert.True(xTile.Transform.Position.Y < -10000);
 				Assert.NotNull(xTile.m_xSteamMachine);
 				m_xGame.StepUntilFast(() => !xTile.IsGrabbed, 25f);
-				Assert.Equal(vHome, xTile.Transform.Position);
+				// it lands exactly home, but a frame may run several updates and the tile bobs (+-15) from the next one on
+				Assert.Equal(new Vector2(vHome.X, vHome.Z), new Vector2(xTile.Transform.Position.X, xTile.Transform.Position.Z));
+				Assert.InRange(xTile.Transform.Position.Y, vHome.Y - 15f, vHome.Y + 15f);
 				Assert.Null(xTile.m_xFacelift);
 
 				// four seconds later the steam machine puffs steam that heals
@@ -88,7 +90,13 @@ namespace LorroBex.Tests
 				Assert.False(SteamCloud.s_axSteamClouds.Exists(xFromMachine));
 				m_xGame.StepUntil(() => SteamCloud.s_axSteamClouds.Exists(xFromMachine), 60);
 				SteamCloud xCloud = SteamCloud.s_axSteamClouds.Find(xFromMachine);
+				// both bots off and what they had under way done (a hit or a dash would carry player two out
+				// of the steam), as in Duel; the cloud lasts 15 s
+				m_xGame.StopBot(0);
 				m_xGame.StopBot(1);
+				m_xGame.FastForward(1f);
+				P(1).Move.ResetAllValues();
+				P(1).RemoveKnockback();
 				P(1).Transform.Position = xCloud.Transform.Position + new Vector3(0, 50, 0);
 				P(1).Health = 50;
 				m_xGame.Seconds(0.5f);
