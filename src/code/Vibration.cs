@@ -88,7 +88,7 @@ namespace LorroBex
             {
                 if (!cGame.m_axPlayerList[i].bPlaying)
                 {
-                    Reset(i);
+                    VibrationOff(i);
                     continue;
                 }
 
@@ -229,7 +229,7 @@ namespace LorroBex
             set
             {
                 m_xInstance.m_bEnabled = value;
-                ResetAll();
+                VibrationOffAll();
             }
         }
 

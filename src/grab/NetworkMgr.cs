@@ -180,7 +180,7 @@ namespace LorroBex
 
             if (p_xArg.Gamer.IsLocal == true)
             {
-                instance.axLocalNetPlayers.Add(new LocalNetPlayer(instance.iControllerId, (PlayerIndex)p_xArg.Gamer.Session.AllGamers.Count, p_xArg.Gamer));
+                instance.axLocalNetPlayers.Add(new LocalNetPlayer(instance.iControllerId, (PlayerIndex)(p_xArg.Gamer.Session.AllGamers.Count - 1), p_xArg.Gamer));
                 instance.iGamersInSession++;
             }
         }
@@ -200,7 +200,8 @@ namespace LorroBex
                     NetworkMgr.GetInstance().axLocalNetPlayers.Remove(NetworkMgr.GetInstance().axLocalNetPlayers[i]);
                 }                
             }
-            NetworkMgr.GetInstance().iGamersInSession--;
+            if (p_xArg.Gamer.IsLocal == true)
+                NetworkMgr.GetInstance().iGamersInSession--;
         }
 
         public void HostChangedEventHandler(Object p_xSender, Microsoft.Xna.Framework.Net.HostChangedEventArgs p_xArg)

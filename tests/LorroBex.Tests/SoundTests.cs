@@ -43,5 +43,32 @@ namespace LorroBex.Tests
 				m_xGame.Step(1);
 			});
 		}
+
+		[Fact]
+		public void LoopAudioHandsBackTheNewCueAndReleaseStopsPlayingCues()
+		{
+			m_xGame.Run(() =>
+			{
+				cAudioManager xAudio = cAudioManager.GetInstance();
+				Cue xCue = xAudio.GetCue("MNUSwitch");
+				xCue.Play();
+				m_xGame.Step(15);
+				Assert.True(xCue.IsStopped);
+				Cue xOld = xCue;
+				xAudio.LoopAudio(ref xCue);
+				Assert.NotSame(xOld, xCue);
+				Assert.True(xCue.IsPlaying);
+				Assert.Contains(xCue, xAudio.CList);
+				Assert.DoesNotContain(xOld, xAudio.CList);
+
+				// Release on a list of its own, so the game's other cues stay
+				System.Collections.Generic.List<Cue> axGameCues = xAudio.CList;
+				xAudio.CList = new System.Collections.Generic.List<Cue> { xCue };
+				axGameCues.Remove(xCue);
+				xAudio.Release();
+				xAudio.CList = axGameCues;
+				Assert.True(xCue.IsDisposed);
+			});
+		}
 	}
 }

@@ -93,11 +93,14 @@ namespace LorroBex.Tests
 					Guide.IsTrialMode = false;
 					m_xGame.PressPad(xOne, GameFixture.PAD_START);
 					Assert.Equal(new[] { "Player1", "Player2", "Computer", "Computer" }, SlotTexts());
+					// a human's Start begins the game, as A does
+					m_xGame.PressPad(xOne, GameFixture.PAD_START);
+					Assert.Equal(State.GameState.CharacterCustomize, GameFixture.GameState);
 				}
 				finally
 				{
 					Guide.IsTrialMode = true;
-					m_xGame.PressPad(xOne, GameFixture.PAD_BACK);
+					m_xGame.BackToMainMenu(xOne);
 					m_xGame.DisconnectPad(xTwo);
 					m_xGame.DisconnectPad(xOne);
 				}

@@ -169,10 +169,11 @@ namespace LorroBex
                 list[iCol].Text = "Connection: ";
                 list[iCol++].Position = new Vector2(iWidth * iCol, iYPos);
 
-                list[iCol].Text = p_xSessions[i].QualityOfService.AverageRoundtripTime.Milliseconds.ToString();
+                list[iCol].Text = p_xSessions[i].QualityOfService.AverageRoundtripTime.TotalMilliseconds.ToString("0");
                 list[iCol++].Position = new Vector2(iWidth * (iCol-1)+list[iCol-2].Size.X, iYPos);
 
                 m_xListWithTextArray.Add(list);
+                iYPos -= (int)temp.GetSize().Y + 10;
             }
         }
 
@@ -202,7 +203,7 @@ namespace LorroBex
             {
                 for (int j = 0; j < xBtnMgr.s_axBtns.Count; j++)
                 {
-                    if (s_xSessions[i].HostGamertag == xBtnMgr.s_axBtns[j].Text)
+                    if (j == xBtnMgr.iHoverIdx && s_xSessions[i].HostGamertag == xBtnMgr.s_axBtns[j].Text)
                     {
                         try
                         {

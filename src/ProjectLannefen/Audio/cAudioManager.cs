@@ -128,7 +128,7 @@ namespace LorroBex
         }
 
         //Con: Not much control.
-        public void LoopAudio(Cue audioName)
+        public void LoopAudio(ref Cue audioName)
         {
             string bankname = "Content/Audio/" + audioName.Name[0] + audioName.Name[1] + audioName.Name[2] + ".xsb";
             SoundBank sb;
@@ -136,8 +136,10 @@ namespace LorroBex
             if(audioName.IsStopped)
             {
                 string name = audioName.Name;
+                CList.Remove(audioName);
                 audioName.Dispose();
                 audioName = sb.GetCue(name);
+                CList.Add(audioName);
                 audioName.Play();
             }
         }
@@ -249,7 +251,7 @@ namespace LorroBex
 			{
 				for (int i = CList.Count - 1; i >= 0; i--)
 				{
-					if (CList[i].IsStopped)
+					if (!CList[i].IsDisposed)
 					{
 						CList[i].Stop(AudioStopOptions.Immediate);
 						CList[i].Dispose();

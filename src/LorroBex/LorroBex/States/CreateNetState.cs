@@ -141,7 +141,7 @@ namespace LorroBex
             xTextArray[i].Text = "Connection: ";
             xTextArray[i++].Position = new Vector2(xIncrement * (i), yDegement);
 
-            xTextArray[i].Text = p_xArg.RoundtripTime.Milliseconds.ToString();
+            xTextArray[i].Text = p_xArg.RoundtripTime.TotalMilliseconds.ToString("0");
             xTextArray[i++].Position = new Vector2(xIncrement * (i - 1) + xTextArray[i - 2].Size.X, yDegement);
 
             xTextArray[i].Text = "Region: ";

@@ -85,10 +85,12 @@ namespace LorroBex
                 if (p_xState.PlayerInput[iPlayer].InputState.Buttons.B.OnReleased)
                 {
                     this.Release(true);
+                    break;
                 }
                 else if (p_xState.PlayerInput[iPlayer].InputState.Buttons.Back.OnReleased)
                 {
                     this.Release(true);
+                    break;
                 }
             }
         }

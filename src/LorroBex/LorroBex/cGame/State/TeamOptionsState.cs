@@ -407,7 +407,7 @@ namespace LorroBex
                     }
                 }
 
-                if (p_xState.PlayerInput[i].InputState.Buttons.Start.OnReleased)
+                if (p_xState.PlayerInput[i].InputState.Buttons.Start.OnReleased && m_xBtnMgr.s_axBtns[i].Text != "Player" + (i + 1).ToString())
                 {
                     if (m_xBtnMgr.s_axBtns[i].Text != "Player" + (i + 1).ToString())
                     {
