@@ -35,7 +35,7 @@ namespace LorroBex
 
         protected static int m_iNrOfEntities = 0;
         protected static List<Entity> m_axReleaseEntities = new List<Entity>();
-        protected static List<Component> m_axReleaseComponents = new List<Component>();
+        protected List<Component> m_axReleaseComponents = new List<Component>();
         protected static List<Entity> m_axEntityList = new List<Entity>();
         private static cText s_xText = new cText();
         private static int s_iCounter = 0;
@@ -96,12 +96,12 @@ namespace LorroBex
 
             s_xText.Text = "";
             s_xText.Position = s_vPos;
-            ++s_iCounter;
+            System.Threading.Interlocked.Increment(ref s_iCounter);
         }
 
         ~Entity()
         {
-            s_iCounter--;
+            System.Threading.Interlocked.Decrement(ref s_iCounter);
         }
 
         public static void UpdateAll(Xen.UpdateState p_xState)
@@ -184,7 +184,7 @@ namespace LorroBex
             if (m_axComponentsToBeRemoved.Count != 0)
             {
                 for (int i = m_axComponentsToBeRemoved.Count - 1; i >= 0; --i)
-                    if (m_axComponentsToBeRemoved[i] != null) m_axComponentsToBeRemoved[i].Release();
+                    if (m_axComponentsToBeRemoved[i] != null) { m_axComponentsToBeRemoved[i].Release(); m_axComponentList.Remove(m_axComponentsToBeRemoved[i]); }
 
                 m_axComponentsToBeRemoved.Clear();
             }
@@ -323,8 +323,9 @@ namespace LorroBex
                 m_bIsActive = false;
             }
 
-            foreach(Entity xEntity in m_axChildren)
-                xEntity.Destroy();
+            if (m_axChildren != null)
+                foreach(Entity xEntity in m_axChildren)
+                    xEntity.Destroy();
         }
 
         //Sets this entity on top of specified entity: ex. A monkey on top of a box
@@ -544,8 +545,8 @@ namespace LorroBex
             if (m_xTransform != null)
             {
                 //Check if outside of world bounds (levels)
-                if (System.Math.Abs(((TransformComponent)m_xTransform).Position.X) - cLevel.s_xWorldBounds.vCenter.X > 5200 ||
-                   System.Math.Abs(((TransformComponent)m_xTransform).Position.Z) - cLevel.s_xWorldBounds.vCenter.Z > 3000)
+                if (System.Math.Abs(((TransformComponent)m_xTransform).Position.X - cLevel.s_xWorldBounds.vCenter.X) > 5200 ||
+                   System.Math.Abs(((TransformComponent)m_xTransform).Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 3000)
                 {
                     m_bIsActive = false;
                     return true;

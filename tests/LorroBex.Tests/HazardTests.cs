@@ -51,6 +51,18 @@ namespace LorroBex.Tests
 		}
 
 		[Fact]
+		public void ATilePushedFarOutOnTheNearSideLeavesTheWorld()
+		{
+			m_xGame.InRound(false, new[] { 2, 3 }, () =>
+			{
+				cLevelPiece xTile = cLevel.g_xLevelPieces[2][0];
+				xTile.Transform.Position = new Vector3(cLevel.s_xWorldBounds.vCenter.X - 5500, xTile.Transform.Position.Y, xTile.Transform.Position.Z);
+				m_xGame.Step(2);
+				Assert.False(xTile.IsActive);
+			});
+		}
+
+		[Fact]
 		public void GrabberCarriesOffAnEdgeTileThatComesBackUnderTheFaceliftWithASteamMachine()
 		{
 			m_xGame.InRound(false, new[] { 2, 3 }, () =>

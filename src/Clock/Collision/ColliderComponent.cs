@@ -152,7 +152,7 @@ namespace LorroBex
 
 		public Boolean CullTest(Xen.ICuller culler)
 		{
-			return culler.TestBox(m_vMinPositionOffset, m_vMaxPositionOffset);
+			return culler.TestBox(m_xCollBox.Min, m_xCollBox.Max);
 		}
 
 		#endregion

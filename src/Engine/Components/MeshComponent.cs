@@ -82,7 +82,7 @@ namespace LorroBex
             {
                 if (m_fAddTick > m_fAddTime)
                 {
-                    if (m_xSavedTexture != null && m_xParent.MaterialShader != null)
+                    if (m_xParent.MaterialShader != null)
                     {
                         m_xParent.MaterialShader.Shader.Textures.TextureMap = m_xSavedTexture;
                         m_bTempTextureAdded = false;
@@ -105,7 +105,8 @@ namespace LorroBex
             m_fAddTick = 0f;
             if (m_xParent.MaterialShader != null)
             {
-                m_xSavedTexture = m_xParent.MaterialShader.Shader.Textures.TextureMap;
+                if (!m_bTempTextureAdded)
+                    m_xSavedTexture = m_xParent.MaterialShader.Shader.Textures.TextureMap;
                 m_xParent.MaterialShader.Shader.Textures.TextureMap = p_xTexture;
             }
             m_bTempTextureAdded = true;

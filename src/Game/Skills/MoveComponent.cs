@@ -22,6 +22,7 @@ namespace LorroBex
 
         private Vector3 m_vAddVelocity;
         private Vector3 m_vVelocity;
+        private float m_fFrameScale = 1.0f;
         private Vector3 m_vFollow;
         private float m_fSpeed;
 
@@ -98,9 +99,10 @@ namespace LorroBex
                 return;
             }
 
+            m_fFrameScale = 1.0f;
             if (State.GetGameState() == State.GameState.GamePlay)
             {
-                m_vVelocity *= p_xState.DeltaTimeSeconds * 60;
+                m_fFrameScale = p_xState.DeltaTimeSeconds * 60;
             }
 
             Move();
@@ -175,7 +177,7 @@ namespace LorroBex
             if (m_vVelocity != Vector3.Zero)
             {
                 this.m_xParent.Transform.OldPosition = this.m_xParent.Transform.Position;
-                m_xParent.Transform.SetPosition(m_xParent.Transform.Position + (m_vVelocity * m_fSpeed));
+                m_xParent.Transform.SetPosition(m_xParent.Transform.Position + (m_vVelocity * m_fSpeed * m_fFrameScale));
                 m_vLastVelocityNotZero = m_vVelocity;
             }
 

@@ -43,6 +43,7 @@ namespace LorroBex
         {
             if (this.m_fTick > m_fDuration)
             {
+                this.m_bIsDone = true;
                 this.m_xCallbackFunc();
                 this.m_xParent.DestroyComponent(this);
             }

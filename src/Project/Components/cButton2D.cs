@@ -72,7 +72,7 @@ namespace LorroBex
             
             SetTextPosition(Convert.ToInt32(m_TexturedElement.Position.X + m_TexturedElement.Size.X * 0.5f - m_xText.Size.X*0.5f), 
                 Convert.ToInt32(m_TexturedElement.Position.Y - m_TexturedElement.Size.Y*0.5f - m_xText.Size.Y*0.5f));
-            SetSize(m_TexturedElement.Size);
+            SetSize(new Vector2(128, 64));
         }
 
         public void LoadContent(ContentState state)
@@ -183,11 +183,12 @@ namespace LorroBex
             m_RectSrc.Y = p_iY;
             m_RectSrc.Width = p_iWidth;
             m_RectSrc.Height = p_iHeight;
+            m_TexturedElement.TextureCrop = m_RectSrc;
         }
 
         public bool CullTest(ICuller culler)
         {
-            return true;
+            return bVisible;
         }
 
         public void Draw(DrawState state)

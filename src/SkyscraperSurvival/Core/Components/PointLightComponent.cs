@@ -58,7 +58,7 @@ namespace LorroBex
             if (counter > 2)
                 p_bPerPixel = false;
 
-            m_xPointLight = cGame.s_xLightCollection.CreatePointLight(m_xParent.Transform.Position + m_vPositionOffset, 0.1f, p_xColor);
+            m_xPointLight = cGame.s_xLightCollection.CreatePointLight(m_xParent.Transform.Position + m_vPositionOffset, p_fAttenuation, p_xColor);
 
             counter++;
 

@@ -130,16 +130,19 @@ namespace LorroBex
         public void SetScaleX( float fValue )
         {
             m_vScale.X = fValue;
+            UpdateRotationScale( );
         }
 
         public void SetScaleY( float fValue )
         {
             m_vScale.Y = fValue;
+            UpdateRotationScale( );
         }
 
         public void SetScaleZ( float fValue )
         {
             m_vScale.Z = fValue;
+            UpdateRotationScale( );
         }
 
         public Vector3 Rotation
