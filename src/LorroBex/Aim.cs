@@ -30,7 +30,7 @@ namespace LorroBex
 
         public void SetPosition(Vector3 p_vForward)
         {
-            m_vOffsetPosition = m_xTransform.ForwardVector * m_fCenterOffset;
+            m_vOffsetPosition = p_vForward * m_fCenterOffset;
             m_xTransform.Position = cMath.GetOffsetPosition(m_xOwner.Transform.Position, m_vOffsetPosition);
         }
 

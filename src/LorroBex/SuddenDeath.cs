@@ -128,7 +128,7 @@ namespace LorroBex
                 m_xSuddenDeathText.bDraw = true;
                 for (int i = 0; i < m_xPlayers.Length; i++)
                 {
-                    if (cGame.m_axPlayerList[i].m_ePlayerIndex == m_xPlayers[i].m_ePlayerIndex)
+                    if (cGame.m_axPlayerList[(int)m_xPlayers[i].m_ePlayerIndex].m_ePlayerIndex == m_xPlayers[i].m_ePlayerIndex)
                     {
                         m_xPlayers[i].BtnLayout.bEnabled = true;
                         cGame.m_axPlayerList[(int)m_xPlayers[i].m_ePlayerIndex].BtnLayout.bEnabled = true;

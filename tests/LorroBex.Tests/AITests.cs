@@ -16,15 +16,21 @@ namespace LorroBex.Tests
 
 		private static Player P(int p_iIdx) { return GameFixture.P(p_iIdx); }
 
+		private readonly Vector3[] m_avStart = new Vector3[4];
+		private readonly float[] m_afFarthest = new float[4];
+
 		/// <summary>Plays on to game time p_fUntil (seconds since p_fStart) frame by frame, noting which bots
-		/// charge their blaster and whose shots fly.</summary>
+		/// charge their blaster, how far from their start they got, and whose shots fly.</summary>
 		private void PlayUntil(double p_fStart, double p_fUntil, bool[] p_abCharged, bool[] p_abShot)
 		{
 			while (m_xGame.GameSeconds < p_fStart + p_fUntil)
 			{
 				m_xGame.FastForward(1f / 60f);
 				for (int i = 1; i < 4; i++)
+				{
 					p_abCharged[i] |= P(i).PlayerAbilityComponent.Missile.m_bCharge;
+					m_afFarthest[i] = System.Math.Max(m_afFarthest[i], Vector3.Distance(m_avStart[i], P(i).Transform.Position));
+				}
 				if (CameraHandler.xMissile != null && CameraHandler.xMissile.BaseParent is Player)
 					p_abShot[(int)((Player)CameraHandler.xMissile.BaseParent).m_ePlayerIndex] = true;
 			}
@@ -36,16 +42,15 @@ namespace LorroBex.Tests
 			m_xGame.InRound(true, new int[0], () =>
 			{
 				double fStart = m_xGame.GameSeconds;
-				Vector3[] avStart = new Vector3[4];
 				bool[] abCharged = new bool[4], abShot = new bool[4];
 				for (int i = 1; i < 4; i++)
 				{
 					// the round's preset levels, then the bot's two points went to the blaster
 					Assert.Equal(0, P(i).xPlayerData.iAbilityPoints);
 					Assert.Equal((int)(Globals.s_MissileData.iLevelsCnt * 0.5) - 1 + 2, P(i).PlayerAbilityComponent.Missile.iLevel);
-					avStart[i] = P(i).Transform.Position;
+					m_avStart[i] = P(i).Transform.Position;
 				}
-				// each bot has a target among the players, moves and charges its blaster
+				// each bot has a target among the players, moves (at random near a target: how far it got) and charges its blaster
 				PlayUntil(fStart, 8, abCharged, abShot);
 				for (int i = 1; i < 4; i++)
 				{
@@ -53,7 +58,7 @@ namespace LorroBex.Tests
 					Assert.True(xAI.bEnabled);
 					Assert.NotEqual(i, xAI.m_iTargetIndex);
 					Assert.True(P(xAI.m_iTargetIndex).bPlaying);
-					Assert.True(P(i).m_bIsDead || Vector3.Distance(avStart[i], P(i).Transform.Position) > 300f);
+					Assert.True(P(i).m_bIsDead || m_afFarthest[i] > 300f);
 					Assert.True(abCharged[i]);
 				}
 

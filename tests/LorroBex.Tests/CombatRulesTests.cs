@@ -87,6 +87,11 @@ namespace LorroBex.Tests
 				m_xGame.StepUntil(() => P(1).m_bIsDead, 90);
 				Assert.Equal(2, P(1).xPlayerData.iPlayerDeaths);
 				Assert.Equal(3, P(0).xPlayerData.iPlayerKills);
+
+				// damage that leaves exactly nothing kills too
+				m_xGame.StepUntil(() => !P(2).m_bIsDead && !P(2).CheckState(Player.PlayerState.INVINCIBLE), 60 * 6);
+				P(2).AddHealth(-P(2).Health);
+				Assert.True(P(2).m_bIsDead);
 			});
 		}
 	}

@@ -32,6 +32,9 @@ namespace LorroBex.Tests
 				P(0).Transform.Position = xTile.Transform.Position + new Vector3(0, 150, -500);
 				P(0).Health = 50;
 
+				// down on the tile it waits, and is not on its way back up yet
+				m_xGame.StepUntilFast(() => xStomper.CheckState(cLevelPieceStomper.State.WAITING), 5f);
+				Assert.False(xStomper.CheckState(cLevelPieceStomper.State.AWAY));
 				m_xGame.StepUntilFast(() => P(1).m_bIsDead, 5f);
 				Assert.Equal(1, P(1).xPlayerData.iStompCount);
 				Assert.Equal(1, P(1).xPlayerData.iPlayerDeaths);

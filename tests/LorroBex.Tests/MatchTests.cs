@@ -167,6 +167,9 @@ namespace LorroBex.Tests
 				try
 				{
 					PlayToSuddenDeath();
+					// A does not hand a bot to a player in sudden death
+					m_xGame.Press(Keys.C);
+					Assert.True(P(0).AI.bEnabled);
 					GameFixture.Kill(P(0), P(1));
 					m_xGame.StepUntilState(State.GameState.EndScreen, 5);
 					Assert.Same(P(0), Winner.s_xPlayer);

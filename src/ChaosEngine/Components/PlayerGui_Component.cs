@@ -178,9 +178,9 @@ namespace LorroBex
 			
 			if(((Player)m_xParent).m_bIsDead)
 			{
+				m_fDissapearTimeTick += p_xState.DeltaTimeSeconds;
 				if(m_fDissapearTimeTick >= DISSAPEAR_TIME)
 				{
-					m_fDissapearTimeTick += p_xState.DeltaTimeSeconds;
 					GuiVisible(false);
 				}
 				GuiAlive(false);

@@ -100,8 +100,8 @@ namespace LorroBex
 
             Entity temp2 = new Entity();
             temp2.fTimeToLive = 0.45f;
-            temp2.AddComponent(new TransformComponent(temp1, Transform.Position));
-            temp2.AddComponent(new ParticleComponent(temp1, ParticleComponent.ParticleType.VelocityBillBoardParticles3D,
+            temp2.AddComponent(new TransformComponent(temp2, Transform.Position));
+            temp2.AddComponent(new ParticleComponent(temp2, ParticleComponent.ParticleType.VelocityBillBoardParticles3D,
              ParticleComponent.ParticleName.Ulti3));
 
             AddComponent(new ColliderComponent((Entity)this));

@@ -291,7 +291,7 @@ namespace LorroBex
             {
                 if (xStart != xEnd)
                 {
-                    m_vLevelPieceToGrab.X = rand.Next(xStart, xEnd);
+                    m_vLevelPieceToGrab.X = rand.Next(xStart, xEnd + 1);
                 }
                 else
                 {
@@ -300,7 +300,7 @@ namespace LorroBex
 
                 if (yStart != yEnd)
                 {
-                    m_vLevelPieceToGrab.Y = rand.Next(yStart, yEnd);
+                    m_vLevelPieceToGrab.Y = rand.Next(yStart, yEnd + 1);
                 }
                 else
                 {
@@ -319,8 +319,8 @@ namespace LorroBex
 
         public bool InsideWorldBounds()
         {
-            if (Math.Abs(this.Transform.Position.X) - cLevel.s_xWorldBounds.vCenter.X > 6000.0f ||
-                Math.Abs(this.Transform.Position.Z) - cLevel.s_xWorldBounds.vCenter.Z > 6000.0f)
+            if (Math.Abs(this.Transform.Position.X - cLevel.s_xWorldBounds.vCenter.X) > 6000.0f ||
+                Math.Abs(this.Transform.Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 6000.0f)
             {
                 return false;
             }
@@ -692,11 +692,11 @@ namespace LorroBex
         {
             cGame.s_xUpdateMgr.Remove(this);
             cGame.s_xDrawTargetScreenGui.Remove(this);
+            cGame.s_xGlobalContentRegister.Remove(this);
             m_TexturedElement = null;
             this.backgroundContainer = null;
             for (int i = m_TextureList.Count-1; i >= 0 ; i--)
             {
-                this.m_TextureList[i].Dispose();
                 this.m_TextureList[i] = null;
                 this.m_TextureList.RemoveAt(i);
             }

@@ -26,7 +26,7 @@ namespace LorroBex
             TOWARDS = 2,
             SLEEP = 4,
             GRABBING = 8,
-            WAITING = 9
+            WAITING = 16
         }
         private const float m_fStartTimer = 1f;
         private float m_fStartTick;
@@ -109,7 +109,7 @@ namespace LorroBex
 
             m_iDeltaTime = 0;
             rand = new Random();
-            randTimeGrabber = rand.Next(minTimeGrabber, maxTimeGrabber);
+            randTimeGrabber = rand.Next(minTimeGrabber, maxTimeGrabber + 1);
 
             m_fDelay = 0.5f;
             m_fDelayTickTockOnTheClock = 0f;

@@ -44,7 +44,7 @@ namespace LorroBex
 
         public override void Update(UpdateState p_xState)
         {
-            fDuration -= p_xState.TotalTimeSeconds;
+            fDuration -= p_xState.DeltaTimeSeconds;
             base.Update(p_xState);
         }
 

@@ -534,7 +534,7 @@ namespace LorroBex
                 m_fHealth = 100;
                 bValReturn = false;
             }
-            else if (m_fHealth < 0)
+            else if (m_fHealth <= 0)
             {
                 m_fHealth = 0;
                 bValReturn = false;
@@ -548,7 +548,7 @@ namespace LorroBex
                     {
                         if (!s_xFirstBlood)
                         {
-                            if (OnFirstBlood != null)
+                            if (m_xPlayerLastHit.OnFirstBlood != null)
                                 m_xPlayerLastHit.OnFirstBlood();
                             s_xFirstBlood = true;
                         }

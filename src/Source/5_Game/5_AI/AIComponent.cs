@@ -30,6 +30,8 @@ namespace LorroBex
         private AiState m_xAiState;
         private float m_fShootTimer;
         private float m_fGrenadeTimer;
+        private float m_fGrenadeTime = 4f;
+        private float m_fRandomMoveTime = 4f;
         private float m_fAbzTimer;
         private float m_fMeleeTimer;
         private bool m_bAbzActive;
@@ -234,10 +236,11 @@ namespace LorroBex
         {
             if (this.getTargetDistance(this.m_xPlayer, this.m_xTargetPlayer) >= ((Player)this.m_xParent).PlayerAbilityComponent.RemoteMine.xRemoteMineData.fRange)
             {
-                if (this.m_fGrenadeTimer >= this.RandomFloat(4f, 100f))
+                if (this.m_fGrenadeTimer >= this.m_fGrenadeTime)
                 {
                     this.m_xPlayer.PlayerAbilityComponent.RemoteMine.Activate();
                     this.m_fGrenadeTimer = 0f;
+                    this.m_fGrenadeTime = this.RandomFloat(4f, 100f);
                 }
                 this.m_fGrenadeTimer += p_xState.DeltaTimeSeconds;
             }
@@ -339,7 +342,7 @@ namespace LorroBex
 
         private void MoveInRandomDirection(Xen.UpdateState p_xState)
         {
-            if (this.m_fStateTimer >= cMath.s_Random.Next(4, 14))
+            if (this.m_fStateTimer >= this.m_fRandomMoveTime)
             {
                 this.m_xAiState = AiState.AdjustPosition;
                 this.m_fStateTimer = 0f;
@@ -348,6 +351,7 @@ namespace LorroBex
             {
                 if (this.m_fStateTimer == 0f)
                 {
+                    this.m_fRandomMoveTime = cMath.s_Random.Next(4, 14);
                     this.m_vRandomDir.X = (float)(cMath.s_Random.NextDouble() * 2.0) - 1f;
                     this.m_vRandomDir.Y = (float)(cMath.s_Random.NextDouble() * 2.0) - 1f;
                 }

@@ -33,7 +33,6 @@ namespace LorroBex
             xMissileData = new MissileData();
             xMissileData.xOwner = m_xOwner;
             iLevel = m_xOwner.xPlayerData.iMissileLevel;
-            iLevel = 10;
             SetLevel(iLevel, 0);
 
             s_bDisable = false;

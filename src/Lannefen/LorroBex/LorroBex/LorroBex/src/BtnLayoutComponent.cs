@@ -367,6 +367,7 @@ namespace LorroBex
             if (m_xPlayer.CheckState(Player.PlayerState.STUNNED))
             {
                 bAbleToMove = false;
+                bAbleToUseSkills = false;
 
                 SetOnPress(false);
                 SetOnRelease(false);
@@ -381,6 +382,7 @@ namespace LorroBex
 
             if (m_xPlayer.CheckState(Player.PlayerState.SILENCED))
             {
+                bAbleToUseSkills = false;
                 SetOnPress(false);
                 SetOnRelease(false);
                 SetIsDown(false);
@@ -492,8 +494,8 @@ namespace LorroBex
             #endregion
 
             #region Restart
-            if (p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.A.OnReleased || 
-                p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.Start.OnReleased && State.GetGameState() != State.GameState.SuddenDeath)
+            if ((p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.A.OnReleased || 
+                p_xState.PlayerInput[m_iPlayerIdx].InputState.Buttons.Start.OnReleased) && State.GetGameState() != State.GameState.SuddenDeath)
             {
                 if (cGame.s_bTrial && cGame.GetNrOfPlayingPlayers() < 1)
                 {
