@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework.Audio;
 using Xunit;
 
@@ -62,8 +63,8 @@ namespace LorroBex.Tests
 				Assert.DoesNotContain(xOld, xAudio.CList);
 
 				// Release on a list of its own, so the game's other cues stay
-				System.Collections.Generic.List<Cue> axGameCues = xAudio.CList;
-				xAudio.CList = new System.Collections.Generic.List<Cue> { xCue };
+				List<Cue> axGameCues = xAudio.CList;
+				xAudio.CList = new List<Cue> { xCue };
 				axGameCues.Remove(xCue);
 				xAudio.Release();
 				xAudio.CList = axGameCues;
