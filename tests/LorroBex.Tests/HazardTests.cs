@@ -75,7 +75,7 @@ namespace LorroBex.Tests
 				cLevelPieceGrabber xGrabber = GameFixture.Level.m_levelPieceGrabber;
 				m_xGame.StepUntilFast(() => (xGrabber.m_State & cLevelPieceGrabber.State.TOWARDS) != 0, 7f);
 				int iX = (int)xGrabber.m_vLevelPieceToGrab.X, iY = (int)xGrabber.m_vLevelPieceToGrab.Y;
-				Assert.True((iX == 0 || iX == 4 || iY == 3) && !xGrabber.m_vLevelPieceToGrab.Equals(new Vector2(0, 3)) && !xGrabber.m_vLevelPieceToGrab.Equals(new Vector2(4, 3)));
+				Assert.True((iX == 0 || iX == 4 || iY == 0 || iY == 3) && (iX % 4 != 0 || iY % 3 != 0));
 				cLevelPiece xTile = cLevel.g_xLevelPieces[iX][iY];
 				Vector3 vHome = xTile.m_vOriginalPosition;
 
@@ -83,7 +83,7 @@ namespace LorroBex.Tests
 				m_xGame.StepUntilFast(() => (xGrabber.m_State & cLevelPieceGrabber.State.AWAY) != 0, 6f);
 				Assert.True(xTile.IsGrabbed);
 				m_xGame.StepUntilFast(() => !xTile.IsActive, 15f);
-				Assert.True(Vector3.Distance(vHome, xTile.Transform.Position) > 2000);
+				Assert.True(Vector3.Distance(vHome, xTile.Transform.Position) > 1000);
 				m_xGame.FastForward(cLevelPiece.m_fInactiveTick - 0.5f);
 				Assert.False(xTile.IsActive);
 

@@ -209,7 +209,7 @@ namespace LorroBex
             int r;
             do
             {
-                r = rand.Next(1, 4);
+                r = rand.Next(0, 4);
             }
             while ( r == iOldRand);
             iOldRand = r;

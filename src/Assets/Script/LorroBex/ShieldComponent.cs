@@ -88,7 +88,7 @@ namespace LorroBex
 
             m_xShieldEntity.m_bSActive = true;           
             m_xOwner.addState(null, Player.PlayerState.SILENCED, -1);
-            m_bIsActive = false;
+            m_bIsActive = true;
             m_xShieldEntity.m_bActiveShield = true;
             base.Activate();
 
@@ -115,6 +115,7 @@ namespace LorroBex
                 m_xShieldEntity.m_bSActive = false;
                 Shield.s_bShieldCam = false;
                 m_bActive = false;
+                m_bIsActive = false;
                 m_xOwner.removeState(Player.PlayerState.SILENCED);
             }
             
