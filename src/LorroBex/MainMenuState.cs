@@ -280,14 +280,14 @@ namespace LorroBex
                 return;
             }
 
-            if (Quit.s_bHax == false)
+            if (Quit.s_bJustClosed == false)
             {
                 GetInstance().xMainMenuState.m_iPlayerIdx = p_iPlayer;
                 s_xQuit = new Quit(p_iPlayer);
             }
             else
             {
-                Quit.s_bHax = false;
+                Quit.s_bJustClosed = false;
             }
         }
         public static void PurchaseGame(int p_iPlayer)

@@ -21,7 +21,7 @@ namespace LorroBex
         private cButton2D m_xYes;
         private cButton2D m_xNo;
 
-        public static bool s_bHax;
+        public static bool s_bJustClosed;
 
         BtnMgr m_xBtnMgr;
 
@@ -121,7 +121,7 @@ namespace LorroBex
             }
 
             MainMenuState.s_xQuit = null;
-            s_bHax = true;
+            s_bJustClosed = true;
         }
 
         // --------------------------------
