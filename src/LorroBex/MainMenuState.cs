@@ -18,7 +18,7 @@ namespace LorroBex
         float m_fNoInputTick;
 
         int m_iPlayerIdx;
-        public static MainMenu xM;
+        public static MainMenu xMainMenu;
         BtnMgr xBtnMgr;
         public bool bTeamGame;
         public static Tutorial s_xTutorial;
@@ -187,10 +187,10 @@ namespace LorroBex
                 GetInstance().xTeamOptionsState.Create();
                 return;
             }
-            if (xM != null)
+            if (xMainMenu != null)
                 {
-                    xM.Release();
-                    xM = null;
+                    xMainMenu.Release();
+                    xMainMenu = null;
                 }
             return;
         }
