@@ -29,7 +29,7 @@ namespace LorroBex
 			base.Create ();
 		m_xScoreBoard = new Scoreboard();
 		
-		State.s_bStompdCount = false;
+		State.s_bShowStompCount = false;
 		
 		State.GetInstance().xGamePlayState.ScoreboardIsDown();
 		}
@@ -64,7 +64,7 @@ namespace LorroBex
 			{
 			if(p_xState.PlayerInput[(int)i].InputState.Triggers.RightTrigger == 1.0f)
 			{
-				State.s_bStompdCount = true;
+				State.s_bShowStompCount = true;
 			}}}}}}
 		}
 	

@@ -790,7 +790,7 @@ namespace LorroBex
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight);
                             PlayerOne[(int)TextEnum.TotalPoints].Text.SetText(axSorted[iCtr].xPlayerData.iTourPoints);
                         }
-                        if (jCtr == 3 && State.s_bStompdCount == true)
+                        if (jCtr == 3 && State.s_bShowStompCount == true)
                         {
                             PlayerOne[(int)TextEnum.Stomps].Position
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
@@ -859,7 +859,7 @@ namespace LorroBex
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             PlayerTwo[(int)TextEnum.TotalPoints].Text.SetText(axSorted[iCtr].xPlayerData.iTourPoints);
                         }
-                        if (jCtr == 3 && State.s_bStompdCount == true)
+                        if (jCtr == 3 && State.s_bShowStompCount == true)
                         {
                             PlayerTwo[(int)TextEnum.Stomps].Position
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
@@ -927,7 +927,7 @@ namespace LorroBex
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             PlayerThree[(int)TextEnum.TotalPoints].Text.SetText(axSorted[iCtr].xPlayerData.iTourPoints);
                         }
-                        if (jCtr == 3 && State.s_bStompdCount == true)
+                        if (jCtr == 3 && State.s_bShowStompCount == true)
                         {
                             PlayerThree[(int)TextEnum.Stomps].Position
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
@@ -996,7 +996,7 @@ namespace LorroBex
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
                             PlayerFour[(int)TextEnum.TotalPoints].Text.SetText(axSorted[iCtr].xPlayerData.iTourPoints);
                         }
-                        if (jCtr == 3 && State.s_bStompdCount == true)
+                        if (jCtr == 3 && State.s_bShowStompCount == true)
                         {
                             PlayerFour[(int)TextEnum.Stomps].Position
                                 = new Vector2(m_fPlayerDataWidth + fTextOffsetWidth * jCtr, m_fPositionHeight + iCtr * fTextOffsetHeight);
@@ -1150,7 +1150,7 @@ namespace LorroBex
                     cGame.m_axPlayerList[i].xPlayerData.iScore = 0;
                     cGame.m_axPlayerList[i].xPlayerData.iStompCount = 0;
                 }
-                State.s_bStompdCount = false;
+                State.s_bShowStompCount = false;
             }
             else
             {

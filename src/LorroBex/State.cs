@@ -51,7 +51,7 @@ namespace LorroBex
         public Entity m_xBGM;
         public Entity xBGMSD;
 
-        public static bool s_bStompdCount;
+        public static bool s_bShowStompCount;
         public State() { }
 
         public static void Init()
