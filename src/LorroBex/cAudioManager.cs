@@ -128,19 +128,19 @@ namespace LorroBex
         }
 
         //Con: Not much control.
-        public void LoopAudio(ref Cue audioName)
+        public void LoopAudio(ref Cue cue)
         {
-            string bankname = "Content/Audio/" + audioName.Name[0] + audioName.Name[1] + audioName.Name[2] + ".xsb";
+            string bankname = "Content/Audio/" + cue.Name[0] + cue.Name[1] + cue.Name[2] + ".xsb";
             SoundBank sb;
             SBDictionary.TryGetValue(bankname, out sb);
-            if(audioName.IsStopped)
+            if(cue.IsStopped)
             {
-                string name = audioName.Name;
-                CList.Remove(audioName);
-                audioName.Dispose();
-                audioName = sb.GetCue(name);
-                CList.Add(audioName);
-                audioName.Play();
+                string name = cue.Name;
+                CList.Remove(cue);
+                cue.Dispose();
+                cue = sb.GetCue(name);
+                CList.Add(cue);
+                cue.Play();
             }
         }
         #region Audio Categorization Methods
