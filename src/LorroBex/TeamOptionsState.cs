@@ -189,11 +189,11 @@ namespace LorroBex
                 btnPlayer4.m_bOverlayInactive = false;
             }
             
-            int iWndthBtn, iWndhtBtn;
-            btnPlayer1.GetSize(out iWndthBtn, out iWndhtBtn);
+            int iWidthBtn, iHeightBtn;
+            btnPlayer1.GetSize(out iWidthBtn, out iHeightBtn);
 
             iLeftPosX = (int)(cGame.s_WindowWidth * 0.19f); 
-            iMiddlePosX = Globals.GetXForGui(1, 3, iWndthBtn);
+            iMiddlePosX = Globals.GetXForGui(1, 3, iWidthBtn);
             iRightPosX = (int)(cGame.s_WindowWidth * 0.76f);
             iP1PosY = (int)(cGame.s_WindowHeight * 0.34f);
             iP2PosY = (int)(cGame.s_WindowHeight * 0.46f);
