@@ -129,27 +129,27 @@ namespace LorroBex
 
             int iCount = 1;
             iCount += m_xListWithTextArray.Count;
-            int yDegement = -(int)cGame.s_WindowHeight / CreateNetState.iPlayers * iCount;
+            int yDecrement = -(int)cGame.s_WindowHeight / CreateNetState.iPlayers * iCount;
             int i = 0;
             xTextArray[i].Text = "Tag: ";
 
-            xTextArray[i++].Position = new Vector2(xIncrement, yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement, yDecrement);
 
             xTextArray[i].Text = p_xArg.Gamertag;
-            xTextArray[i++].Position = new Vector2(xIncrement + xTextArray[i - 2].Size.X, yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement + xTextArray[i - 2].Size.X, yDecrement);
 
             xTextArray[i].Text = "Connection: ";
-            xTextArray[i++].Position = new Vector2(xIncrement * (i), yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement * (i), yDecrement);
 
             xTextArray[i].Text = p_xArg.RoundtripTime.TotalMilliseconds.ToString("0");
-            xTextArray[i++].Position = new Vector2(xIncrement * (i - 1) + xTextArray[i - 2].Size.X, yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement * (i - 1) + xTextArray[i - 2].Size.X, yDecrement);
 
             xTextArray[i].Text = "Region: ";
 
-            xTextArray[i++].Position = new Vector2(xIncrement * (i), yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement * (i), yDecrement);
 
             xTextArray[i].Text = p_xArg.GetProfile().Region.EnglishName;
-            xTextArray[i++].Position = new Vector2(xIncrement * (i - 1) + xTextArray[i - 2].Size.X, yDegement);
+            xTextArray[i++].Position = new Vector2(xIncrement * (i - 1) + xTextArray[i - 2].Size.X, yDecrement);
 
             m_xListWithTextArray.Add(xTextArray);
         }
