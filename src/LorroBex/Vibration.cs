@@ -111,19 +111,19 @@ namespace LorroBex
             return UpdateFrequency.VideoRefreshRate;
         }
 
-        public static void SetVibration(int p_iPlyerIdx, float p_fLeftForce, float p_fRightForce, float p_fIncreaseValueLeft, float p_fIncreaseValueRight, float p_fVibrateTime, bool p_bIgnoreActive)
+        public static void SetVibration(int p_iPlayerIdx, float p_fLeftForce, float p_fRightForce, float p_fIncreaseValueLeft, float p_fIncreaseValueRight, float p_fVibrateTime, bool p_bIgnoreActive)
         {
             if (!m_xInstance.m_bEnabled)
             {
                 return;
             }
 
-            if (m_xInstance.m_bActive[p_iPlyerIdx] && !p_bIgnoreActive)
+            if (m_xInstance.m_bActive[p_iPlayerIdx] && !p_bIgnoreActive)
             {
                 return;
             }
 
-            if (!State.s_bControllerActive[p_iPlyerIdx])
+            if (!State.s_bControllerActive[p_iPlayerIdx])
             {
                 return;
             }
@@ -137,13 +137,13 @@ namespace LorroBex
                 p_fIncreaseValueRight = 1.0f;
             }
 
-            Reset(p_iPlyerIdx);
-            m_xInstance.m_fVibrationValueLeft[p_iPlyerIdx] = p_fLeftForce;
-            m_xInstance.m_fVibrationValueRight[p_iPlyerIdx] = p_fRightForce;
-            m_xInstance.m_fIncreaseValueLeft[p_iPlyerIdx] = p_fIncreaseValueLeft;
-            m_xInstance.m_fIncreaseValueRight[p_iPlyerIdx] = p_fIncreaseValueRight;
-            m_xInstance.m_fPlayersVibrateTime[p_iPlyerIdx] = p_fVibrateTime;
-            m_xInstance.m_bActive[p_iPlyerIdx] = true;
+            Reset(p_iPlayerIdx);
+            m_xInstance.m_fVibrationValueLeft[p_iPlayerIdx] = p_fLeftForce;
+            m_xInstance.m_fVibrationValueRight[p_iPlayerIdx] = p_fRightForce;
+            m_xInstance.m_fIncreaseValueLeft[p_iPlayerIdx] = p_fIncreaseValueLeft;
+            m_xInstance.m_fIncreaseValueRight[p_iPlayerIdx] = p_fIncreaseValueRight;
+            m_xInstance.m_fPlayersVibrateTime[p_iPlayerIdx] = p_fVibrateTime;
+            m_xInstance.m_bActive[p_iPlayerIdx] = true;
 
         }
 
