@@ -84,7 +84,7 @@ namespace LorroBex
                 {
                     if (p_xState.PlayerInput[i].InputState.Buttons.A.OnReleased)
                     {
-                        ((NetworkGamer)NetworkMgr.GetLNGByControllerId(i)).IsReady = true;
+                        NetworkMgr.GetLNGByControllerId(i).IsReady = true;
                         iPlayer = i;
                     }
                 }
@@ -114,7 +114,7 @@ namespace LorroBex
 
         public static void PlayerJoined(object p_xSender, GamerJoinedEventArgs p_xArg)
         {
-            DisplayGamerJoined((NetworkGamer)p_xArg.Gamer);
+            DisplayGamerJoined(p_xArg.Gamer);
         }
 
         public static void DisplayGamerJoined(NetworkGamer p_xArg)

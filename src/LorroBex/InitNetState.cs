@@ -31,8 +31,8 @@ namespace LorroBex
             xBtnMgr = new BtnMgr();
             cButton2D xButton1 = new cButton2D("Create", CreateNet);
             cButton2D xButton2 = new cButton2D("Find", FindNet);
-            xButton1.SetPosition(Convert.ToInt32((float)cGame.s_WindowWidth * 0.3f),Convert.ToInt32((float)cGame.s_WindowHeight * 0.5f) );
-            xButton2.SetPosition(new Vector2((float)cGame.s_WindowWidth * 0.600f, (float)cGame.s_WindowHeight * 0.5f));
+            xButton1.SetPosition(Convert.ToInt32(cGame.s_WindowWidth * 0.3f),Convert.ToInt32(cGame.s_WindowHeight * 0.5f) );
+            xButton2.SetPosition(new Vector2(cGame.s_WindowWidth * 0.600f, cGame.s_WindowHeight * 0.5f));
             xBtnMgr.Add(xButton1);
             xBtnMgr.Add(xButton2);
         }
@@ -103,7 +103,7 @@ namespace LorroBex
         {
             State.GetInstance().xInitNetState.bCreate = true;
             State.Destroy(State.GetInstance().xInitNetState, true);
-            NetworkMgr.GetInstance().iControllerId = (int)p_iPlayer;
+            NetworkMgr.GetInstance().iControllerId = p_iPlayer;
         }
 
         public static void FindNet(int p_iPlayer)

@@ -37,7 +37,7 @@ namespace LorroBex
             m_xBg = new Xen.Ex.Graphics2D.TexturedElement(new Vector2(256f * cGame.s_WindowWidth / 1280f, 231f * cGame.s_WindowHeight / 720f));
 
             // set position
-            m_xBg.Position = new Vector2((float)cGame.s_WindowWidth * 0.5f - m_xBg.Size.X * 0.5f, (float)cGame.s_WindowHeight * 0.5f - m_xBg.Size.Y * 0.5f);
+            m_xBg.Position = new Vector2(cGame.s_WindowWidth * 0.5f - m_xBg.Size.X * 0.5f, cGame.s_WindowHeight * 0.5f - m_xBg.Size.Y * 0.5f);
 
             // add elements
             cGame.s_xDrawTargetScreenGui.Add(m_xBg);

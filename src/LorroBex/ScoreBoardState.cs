@@ -52,17 +52,17 @@ namespace LorroBex
 		{
 		if(cGame.m_axPlayerList[i].bPlaying)
 		{
-			if(p_xState.PlayerInput[(int)i].InputState.Buttons.LeftStickClick.IsDown)
+			if(p_xState.PlayerInput[i].InputState.Buttons.LeftStickClick.IsDown)
 			{
-			if(p_xState.PlayerInput[(int)i].InputState.Buttons.RightStickClick.IsDown)
+			if(p_xState.PlayerInput[i].InputState.Buttons.RightStickClick.IsDown)
 			{
-			if(p_xState.PlayerInput[(int)i].InputState.Buttons.LeftShoulder.IsDown)
+			if(p_xState.PlayerInput[i].InputState.Buttons.LeftShoulder.IsDown)
 			{
-			if(p_xState.PlayerInput[(int)i].InputState.Buttons.RightShoulder.IsDown)
+			if(p_xState.PlayerInput[i].InputState.Buttons.RightShoulder.IsDown)
 			{
-			if(p_xState.PlayerInput[(int)i].InputState.Triggers.LeftTrigger == 1.0f)
+			if(p_xState.PlayerInput[i].InputState.Triggers.LeftTrigger == 1.0f)
 			{
-			if(p_xState.PlayerInput[(int)i].InputState.Triggers.RightTrigger == 1.0f)
+			if(p_xState.PlayerInput[i].InputState.Triggers.RightTrigger == 1.0f)
 			{
 				State.s_bShowStompCount = true;
 			}}}}}}

@@ -35,7 +35,7 @@ namespace LorroBex
             m_xBg = new TexturedElement(new Vector2(cGame.s_WindowWidth, cGame.s_WindowHeight));
             m_xBg.AlphaBlendState = Xen.Graphics.AlphaBlendState.Alpha;
 
-            m_xTexture = new TexturedElement(new Vector2(860f * ((float)cGame.s_WindowWidth / 1280f), 860f * (float)cGame.s_WindowHeight / 720f));
+            m_xTexture = new TexturedElement(new Vector2(860f * (cGame.s_WindowWidth / 1280f), 860f * cGame.s_WindowHeight / 720f));
             m_xTexture.Position = new Vector2(cGame.s_WindowWidth * 0.17f, cGame.s_WindowHeight * -0.16f);
             m_xTexture.AlphaBlendState = Xen.Graphics.AlphaBlendState.Alpha;
 
