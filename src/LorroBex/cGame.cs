@@ -153,7 +153,7 @@ namespace LorroBex
 
             if (s_sStateName == "SplashScreen" && bPlayIntroVideo)
             {
-                SplashScreen s_xSplashScreen = new SplashScreen("Texture2D/Splash");            
+                new SplashScreen("Texture2D/Splash");
             }
         }
 
