@@ -276,7 +276,7 @@ namespace LorroBex
                 // oh well continue
             }
 
-            for (int iP = 0; iP < 4; iP++)
+            for (int iP = 0; iP < MAX_PLAYERS; iP++)
             {
                 Xen.Input.State.InputButtons xButtons = state.PlayerInput[iP].InputState.Buttons;
                 Xen.Input.State.Button state_back = xButtons.Back;
@@ -294,7 +294,7 @@ namespace LorroBex
                             State.GetInstance().xRestartState.Create();
                             LorroBex.Vibration.VibrationOffAll();
 
-                            for (int i = 0; i < 4; i++)
+                            for (int i = 0; i < MAX_PLAYERS; i++)
                             {
                                 m_axPlayerList[i].ResetAllValues();
                             }
@@ -310,7 +310,7 @@ namespace LorroBex
             // pause or resume the game
             if (LorroBex.State.GetGameState() == LorroBex.State.GameState.GamePlay)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < MAX_PLAYERS; i++)
                 {
                     if (m_axPlayerList[i].bPlaying)
                     {
