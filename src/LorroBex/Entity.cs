@@ -137,7 +137,7 @@ namespace LorroBex
             }
         }
 
-        public static void GreenMile()
+        public static void ReleaseTimedEntities()
         {
             for (int i = m_axEntityList.Count - 1; i >= 0; --i)
             {

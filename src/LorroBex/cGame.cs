@@ -77,7 +77,7 @@ namespace LorroBex
             s_xContentRegister = new Xen.ContentRegister(this);
             s_xContentRegister.RootDirectory = "Content";
 
-			Entity.GreenMile();
+			Entity.ReleaseTimedEntities();
         }
 
         protected override void Initialise()
