@@ -31,7 +31,7 @@ namespace LorroBex
 
         public EntityType eType;
 
-        public bool bLOL = true;
+        public bool bDrawAdditive = true;
 
         protected static int m_iNrOfEntities = 0;
         protected static List<Entity> m_axReleaseEntities = new List<Entity>();

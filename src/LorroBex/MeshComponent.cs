@@ -124,7 +124,7 @@ namespace LorroBex
 
                 if (m_xParent.eType == EntityType.PlayerRing || m_xParent.eType == EntityType.Shield || m_xParent.eType == EntityType.Ultimate)
                 {
-                    if (m_xModel != null && m_bDraw && m_xParent.bLOL)
+                    if (m_xModel != null && m_bDraw && m_xParent.bDrawAdditive)
                     {
                         state.RenderState.Push();
                         state.RenderState.CurrentBlendState.SetToAlphaAdditiveBlending();

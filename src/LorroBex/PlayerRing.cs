@@ -20,7 +20,7 @@ namespace LorroBex
 
             cGame.s_xContentRegister.Add(this);
             
-            bLOL = true;
+            bDrawAdditive = true;
 
             m_bRotate = true;
 

@@ -35,7 +35,7 @@ namespace LorroBex
             m_fExplodeTime = 0.5f;
             m_fExplodeTimeTick = 0f;
 
-            bLOL = true;
+            bDrawAdditive = true;
         }
 
         public override void HandleCollision(Entity p_xEntity)
