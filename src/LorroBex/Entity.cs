@@ -308,16 +308,16 @@ namespace LorroBex
         public void Destroy()
         {
             //Only queue this object for release once
-            bool draebt = false;
+            bool bAlreadyQueued = false;
             foreach(Entity xEntity in m_axReleaseEntities)
             {
                 if (xEntity == this)
                 {
-                    draebt = true;
+                    bAlreadyQueued = true;
                 }
             }
 
-            if(!draebt)
+            if(!bAlreadyQueued)
             {
                 m_axReleaseEntities.Add(this);
                 m_bIsActive = false;
@@ -483,16 +483,16 @@ namespace LorroBex
         public void DestroyComponent(Component p_xComponent)
         {
             //Only queue this component for release once
-            bool draebt = false;
+            bool bAlreadyQueued = false;
             foreach (Component xComponent in m_axReleaseComponents)
             {
                 if (xComponent == p_xComponent)
                 {
-                    draebt = true;
+                    bAlreadyQueued = true;
                 }
             }
 
-            if (!draebt)
+            if (!bAlreadyQueued)
             {
                 m_axReleaseComponents.Add(p_xComponent);
             }
