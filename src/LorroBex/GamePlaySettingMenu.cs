@@ -59,12 +59,12 @@ namespace LorroBex
             m_xHeadlineText.Text = "Rounds to play?";
             m_xHeadlineText.Position = new Vector2(0.5f * cGame.s_WindowWidth - m_xHeadlineText.Size.X * 0.5f, -0.1f * cGame.s_WindowHeight);
 
-            int iPurge = 0;
+            int iTextIdx = 0;
 
-            if (iPurge < iROUNDS_OPTIONS) m_axRoundsText[iPurge++].Text = "Play 3 Rounds!";
-            if (iPurge < iROUNDS_OPTIONS) m_axRoundsText[iPurge++].Text = "Play 5 Rounds!";
-            if (iPurge < iROUNDS_OPTIONS) m_axRoundsText[iPurge++].Text = "Play 7 Rounds!";
-            if (iPurge < iROUNDS_OPTIONS) m_axRoundsText[iPurge++].Text = "Play 12 Rounds!";
+            if (iTextIdx < iROUNDS_OPTIONS) m_axRoundsText[iTextIdx++].Text = "Play 3 Rounds!";
+            if (iTextIdx < iROUNDS_OPTIONS) m_axRoundsText[iTextIdx++].Text = "Play 5 Rounds!";
+            if (iTextIdx < iROUNDS_OPTIONS) m_axRoundsText[iTextIdx++].Text = "Play 7 Rounds!";
+            if (iTextIdx < iROUNDS_OPTIONS) m_axRoundsText[iTextIdx++].Text = "Play 12 Rounds!";
 
 
             // -------------------
