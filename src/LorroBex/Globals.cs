@@ -37,13 +37,13 @@ namespace LorroBex
             return i;
         }
 
-        public static int GetYForGui(int p_i, int p_iMax, int p_iSizeX)
+        public static int GetYForGui(int p_i, int p_iMax, int p_iSizeY)
         {
             int i = 0;
 
             i = (int)((cGame.s_WindowHeight / p_iMax) * (p_i + 1));
             i -= (int)(cGame.s_WindowHeight / p_iMax * 0.5f);
-            i -= (int)(p_iSizeX * 0.5f);
+            i -= (int)(p_iSizeY * 0.5f);
 
             return i;
         }
