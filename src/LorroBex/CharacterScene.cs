@@ -103,15 +103,15 @@ namespace LorroBex
 			float fPlayerFreeHeight = cGame.s_WindowHeight * 0.477f;
 			float fPlayerPos_X = 0f;
 			float fPlayerPos_Y = 0f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.15f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.15f;
 			if (p_iPlayerIdx == 0)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.06f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.06f;
 			if (p_iPlayerIdx == 1)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.30f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.30f;
 			if (p_iPlayerIdx == 2)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.533f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.533f;
 			if (p_iPlayerIdx == 3)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.77f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.77f;
 			//8
 			// initera klasserna
 			m_TexMissile = new TexturedElement(new Vector2(fPlayerFreeWidth, fPlayerFreeHeight));
@@ -194,16 +194,16 @@ namespace LorroBex
 			// HALV GRAF skilllevels
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.0248f;
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.0325f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.3693f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.3693f;
 
 			if (p_iPlayerIdx == 0)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.1324f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.1324f;
 			if (p_iPlayerIdx == 1)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.3725f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.3725f;
 			if (p_iPlayerIdx == 2)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.605f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.605f;
 			if (p_iPlayerIdx == 3)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.842f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.842f;
 			//8
 			// initera klasserna 2-10
 			for (int i = 0; i < m_ax2To5.Count; i++)
@@ -222,7 +222,7 @@ namespace LorroBex
 			}
 
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.016f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.3513f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.3513f;
 			for (int i = 0; i < m_ax2To10.Count; i++)
 			{
 				m_ax2To10[i].Size = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);

@@ -82,13 +82,13 @@ namespace LorroBex
             m_axChildren[++nIdx].AddComponent(new TransformComponent(m_axChildren[nIdx], vSTOP_POSITION));
             m_axChildren[nIdx].AddComponent(new MeshComponent(m_axChildren[nIdx], "Models/Menu/Gears/Menu Gear"));
             m_axChildren[nIdx].AddComponent(new AnimationComponent(m_axChildren[nIdx]));
-            ((AnimationComponent)m_axChildren[nIdx].Animation).PlayLoopingAnim(2);
-            ((TransformComponent)m_axChildren[nIdx].Transform).Position += new Vector3(-260.0f, -200.0f, -100.0f);
+            m_axChildren[nIdx].Animation.PlayLoopingAnim(2);
+            m_axChildren[nIdx].Transform.Position += new Vector3(-260.0f, -200.0f, -100.0f);
             m_axChildren[++nIdx].AddComponent(new TransformComponent(m_axChildren[nIdx], vSTOP_POSITION));
             m_axChildren[nIdx].AddComponent(new MeshComponent(m_axChildren[nIdx], "Models/Menu/Gears/Menu Gear2"));
             m_axChildren[nIdx].AddComponent(new AnimationComponent(m_axChildren[nIdx]));
-            ((AnimationComponent)m_axChildren[nIdx].Animation).PlayLoopingAnim(2);
-            ((TransformComponent)m_axChildren[nIdx].Transform).Position += new Vector3(260.0f, 0.0f, -100.0f);
+            m_axChildren[nIdx].Animation.PlayLoopingAnim(2);
+            m_axChildren[nIdx].Transform.Position += new Vector3(260.0f, 0.0f, -100.0f);
 
             for (; nIdx >= 0; --nIdx) m_axChildren[nIdx].Transform.Scale = m_xTransform.Scale;
 
@@ -121,7 +121,7 @@ namespace LorroBex
             }
 
             if (m_xAudio != null)
-                ((AudioComponent)m_xAudio).PlayCue("MNUBGM", true);
+                m_xAudio.PlayCue("MNUBGM", true);
         }
 
         public override void Update(Xen.UpdateState p_xState)
@@ -135,7 +135,7 @@ namespace LorroBex
                 cGame.s_xCamera.LookAt(new Vector3(0.0f, 1.0f, 0.0f), m_xCameraEntity.Transform.Position, Vector3.Up);
                 
                 if (m_xAudio != null)
-                    ((AudioComponent)m_xAudio).PlayCue("MNUTransition", false);
+                    m_xAudio.PlayCue("MNUTransition", false);
             }
 
             m_iCountDownText = Convert.ToInt16(fTimeToLive - fTimeToLiveTick);
@@ -281,7 +281,7 @@ namespace LorroBex
                 }
 
                 if (m_xAudio != null)
-                    ((AudioComponent)m_xAudio).PlayCue("MNUCountdown", false);
+                    m_xAudio.PlayCue("MNUCountdown", false);
             }
         }
 
@@ -305,10 +305,10 @@ namespace LorroBex
             }
 
             if (m_xAudio != null)
-                ((AudioComponent)m_xAudio).ReleaseCue("MNUCountdown");
+                m_xAudio.ReleaseCue("MNUCountdown");
             
             if (m_xAudio != null)
-                ((AudioComponent)m_xAudio).ReleaseCue("MNUTransition");
+                m_xAudio.ReleaseCue("MNUTransition");
 
             for (int i = m_axCharacterScene.Length - 1; i >= 0; --i)
             {

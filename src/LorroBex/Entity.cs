@@ -545,8 +545,8 @@ namespace LorroBex
             if (m_xTransform != null)
             {
                 //Check if outside of world bounds (levels)
-                if (System.Math.Abs(((TransformComponent)m_xTransform).Position.X - cLevel.s_xWorldBounds.vCenter.X) > 5200 ||
-                   System.Math.Abs(((TransformComponent)m_xTransform).Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 3000)
+                if (System.Math.Abs(m_xTransform.Position.X - cLevel.s_xWorldBounds.vCenter.X) > 5200 ||
+                   System.Math.Abs(m_xTransform.Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 3000)
                 {
                     m_bIsActive = false;
                     return true;

@@ -134,9 +134,9 @@ namespace LorroBex
                     bRotateToOnRotationDone = true;
                 }
 
-                m_vRotateToRotationLeft.X -= (float)Math.Abs(m_vRotateToAdd.X);
-                m_vRotateToRotationLeft.Y -= (float)Math.Abs(m_vRotateToAdd.Y);
-                m_vRotateToRotationLeft.Z -= (float)Math.Abs(m_vRotateToAdd.Z);
+                m_vRotateToRotationLeft.X -= Math.Abs(m_vRotateToAdd.X);
+                m_vRotateToRotationLeft.Y -= Math.Abs(m_vRotateToAdd.Y);
+                m_vRotateToRotationLeft.Z -= Math.Abs(m_vRotateToAdd.Z);
  
             }
             #endregion

@@ -103,26 +103,26 @@ namespace LorroBex
 
         public void SetTextPosition(int p_iX, int p_iY)
         {
-            m_xText.Position = new Vector2((float)p_iX, (float)-p_iY);
+            m_xText.Position = new Vector2(p_iX, -p_iY);
         }
 
         public void SetPosX(int p_iX)
         {
-            SetPosition(new Vector2((float)p_iX, (float)cGame.s_WindowHeight - m_TexturedElement.Position.Y - m_TexturedElement.Size.Y));
+            SetPosition(new Vector2(p_iX, cGame.s_WindowHeight - m_TexturedElement.Position.Y - m_TexturedElement.Size.Y));
         }
         public void SetPosY(int p_iY)
         {
-            SetPosition(new Vector2(m_TexturedElement.Position.X, (float)p_iY));
+            SetPosition(new Vector2(m_TexturedElement.Position.X, p_iY));
         }
 
         public void SetPosition(int p_iX, int p_iY)
         {
-            SetPosition(new Vector2((float)p_iX, (float)p_iY));
+            SetPosition(new Vector2(p_iX, p_iY));
         }
 
         public void SetPosition(Vector2 p_vPosition)
         {
-            p_vPosition.Y = (float)cGame.s_WindowHeight - p_vPosition.Y - m_TexturedElement.Size.Y;
+            p_vPosition.Y = cGame.s_WindowHeight - p_vPosition.Y - m_TexturedElement.Size.Y;
             m_TexturedElement.Position = p_vPosition;
             SetCollision(Convert.ToInt32(m_TexturedElement.Position.X),
                 Convert.ToInt32(m_TexturedElement.Position.Y),
@@ -137,7 +137,7 @@ namespace LorroBex
 
         public void SetSize(int p_iX, int p_iY)
         {
-            SetSize(new Vector2((float)p_iX, (float)p_iY));
+            SetSize(new Vector2(p_iX, p_iY));
         }
         public Vector2 GetSize()
         {

@@ -33,8 +33,8 @@ namespace LorroBex
   
             if (fAngle != -1)
             {
-                vForward.X = (float)System.Math.Sin((double)fAngle);
-                vForward.Z = (float)System.Math.Cos((double)fAngle);
+                vForward.X = (float)System.Math.Sin(fAngle);
+                vForward.Z = (float)System.Math.Cos(fAngle);
                 vForward.Normalize();
 
                 return vForward;

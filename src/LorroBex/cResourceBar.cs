@@ -159,7 +159,7 @@ namespace LorroBex
             m_fPercent = p_fPercent;
             m_vStreamSize.Y = m_vSize.Y;
             float fStreamSizeRatio = p_fPercent;
-            p_fPercent *= (float)m_vSize.X;
+            p_fPercent *= m_vSize.X;
             int iStreamSizeNew = (int)p_fPercent;
             m_vStreamSize.X = iStreamSizeNew;
 
