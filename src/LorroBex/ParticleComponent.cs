@@ -57,7 +57,6 @@ namespace LorroBex
             {
                 Xen.Ex.Graphics.Display.ParticleDrawer3D particleDrawer;
                 particleDrawer = new VelocityBillboardParticles3D(s_xParticleSystem, true);
-                Vector3 pos = m_xParent.Transform.Position;
                 m_xParticleEffect = new CullableParticleWrapper(xEntity, particleDrawer, Vector3.Zero, new Vector3(0f, 2.0f, 0f), 4f, m_eParticleName);
                 resourceName = m_asParticleName[System.Convert.ToInt32(p_ParticleName)];
             }
@@ -65,7 +64,6 @@ namespace LorroBex
             {
                 Xen.Ex.Graphics.Display.ParticleDrawer3D particleDrawer;
                 particleDrawer = new BillboardParticles3D(s_xParticleSystem);
-                Vector3 pos = m_xParent.Transform.Position;
                 m_xParticleEffect = new CullableParticleWrapper(xEntity, particleDrawer, Vector3.Zero, new Vector3(0f, 2.0f, 0f), 4f, m_eParticleName);
                 resourceName = m_asParticleName[System.Convert.ToInt32(p_ParticleName)];
             }
@@ -88,7 +86,6 @@ namespace LorroBex
             {
                 Xen.Ex.Graphics.Display.ParticleDrawer3D particleDrawer;
                 particleDrawer = new VelocityBillboardParticles3D(s_xParticleSystem, true);
-                Vector3 pos = m_xParent.Transform.Position;
                 m_xParticleEffect = new CullableParticleWrapper(xEntity, particleDrawer, Vector3.Zero, new Vector3(0f, 2.0f, 0f), 4f, m_eParticleName);
                 resourceName = m_asParticleName[System.Convert.ToInt32(p_ParticleName)];              
             }
@@ -96,7 +93,6 @@ namespace LorroBex
             {
                 Xen.Ex.Graphics.Display.ParticleDrawer3D particleDrawer;
                 particleDrawer = new BillboardParticles3D(s_xParticleSystem);
-                Vector3 pos = m_xParent.Transform.Position;
                 m_xParticleEffect = new CullableParticleWrapper(xEntity, particleDrawer, Vector3.Zero, new Vector3(0f, 2.0f, 0f), 4f, m_eParticleName);
                 resourceName = m_asParticleName[System.Convert.ToInt32(p_ParticleName)];
              }
@@ -175,14 +171,11 @@ namespace LorroBex
         {
             if (s_xParticleSystem != null){
                 s_xParticleSystem.ParticleSystemData = state.Load<ParticleSystemData>(resourceName);
-                Vector3 a = s_xParticleSystem.DefaultParticleEmitPosition;
-                a = m_xParent.Transform.Position;
-                s_xParticleSystem.DefaultParticleEmitPosition = a;
+                s_xParticleSystem.DefaultParticleEmitPosition = m_xParent.Transform.Position;
             }
         }
 
         public void setPosition(Vector3 p_pos){
-            defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
             defaultPos = p_pos;
             s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
         }
@@ -208,11 +201,9 @@ namespace LorroBex
                 defaultVCol = s_xParticleSystem.DefaultParticleEmitColour;
                 defaultVCol.W = m_fAlpha;
                 s_xParticleSystem.DefaultParticleEmitColour = defaultVCol;
-                defaultfSize = s_xParticleSystem.DefaultParticleEmitSize;
                 defaultfSize = m_fSize;
                 s_xParticleSystem.DefaultParticleEmitSize = defaultfSize;
                 
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = xEntity.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
@@ -220,19 +211,16 @@ namespace LorroBex
             else if (m_eParticleName == ParticleName.BluePlayerSpawn || m_eParticleName == ParticleName.RedPlayerSpawn || m_eParticleName == ParticleName.GreenPlayerSpawn || m_eParticleName == ParticleName.YellowPlayerSpawn)
             {
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).m_bIsDead;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = ((Player)m_xParent).m_vStartPos;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
             else if (m_eParticleName == ParticleName.Dash){
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).PlayerAbilityComponent.Dash.IsActive;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
             else if (m_eParticleName == ParticleName.MissileCharge){
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).PlayerAbilityComponent.Missile.m_bUCharge;
-                defaultPvel = s_xParticleSystem.DefaultParticleEmitVelocity;
                 if (((Player)m_xParent).PlayerAbilityComponent.Missile.m_fChargeTimeTick >= 4.5f)
                 {
                     defaultPvel = Vector3.One * 2.5f;
@@ -245,7 +233,6 @@ namespace LorroBex
                 }
                 s_xParticleSystem.DefaultParticleEmitVelocity = defaultPvel;
                 
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position + Vector3.Transform(((Player)m_xParent).Aim.Transform.Position - m_xParent.Transform.Position, Matrix.CreateRotationY(-0.09424778f)) * 1.7f;
                 defaultPos.Y += 30.0f;
 
@@ -254,14 +241,12 @@ namespace LorroBex
 
             else if (m_eParticleName == ParticleName.MissileXplosion || m_eParticleName == ParticleName.Ulti || m_eParticleName == ParticleName.Steam1)
             {
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
             else if (m_eParticleName == ParticleName.Jetpack)
             {
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).PlayerAbilityComponent.Jetpack.m_bActivate;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position + Vector3.Transform(((Player)m_xParent).Aim.Transform.Position - m_xParent.Transform.Position, Matrix.CreateRotationY(2.5415926f)) * 0.48f;
                 defaultPos.Y -= 80.0f;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
@@ -269,7 +254,6 @@ namespace LorroBex
             else if (m_eParticleName == ParticleName.Jetpack2)
             {
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).PlayerAbilityComponent.Jetpack.m_bActivate;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position + Vector3.Transform(((Player)m_xParent).Aim.Transform.Position - m_xParent.Transform.Position, Matrix.CreateRotationY(MathHelper.ToRadians(180f))) * 0.4f;
                 defaultPos.Y -= 80.0f;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
@@ -277,7 +261,6 @@ namespace LorroBex
             else if (m_eParticleName == ParticleName.Lannefen)
             {
                 m_xParticleEffect.DrawThis = ((Player)m_xParent).PlayerAbilityComponent.Lannefen.IsActive;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
@@ -286,7 +269,6 @@ namespace LorroBex
                 m_xParticleEffect.DrawThis = !((RemoteMineEntity)m_xParent).m_bPlantedOnGround;
                 if (!((RemoteMineEntity)m_xParent).Mesh.m_bDrawThis)
                     m_xParticleEffect.DrawThis = false;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
@@ -295,7 +277,6 @@ namespace LorroBex
                 m_xParticleEffect.DrawThis = ((RemoteMineEntity)m_xParent).m_bPlantedOnGround;
                 if (!((RemoteMineEntity)m_xParent).Mesh.m_bDrawThis)
                     m_xParticleEffect.DrawThis = false;
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
@@ -317,34 +298,29 @@ namespace LorroBex
             }
             else if (m_eParticleName == ParticleName.triboxsteam)
             {
-                vVelocity = s_xParticleSystem.DefaultParticleEmitVelocity;
                 s_xParticleSystem.DefaultParticleEmitVelocity = cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y));
                 s_xParticleSystem.DefaultParticleEmitPosition = (xEntity.Transform.Position + cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y)) * 10f);
 
             }
             else if (m_eParticleName == ParticleName.triboxsteam2)
             {
-                vVelocity = s_xParticleSystem.DefaultParticleEmitVelocity;
                 s_xParticleSystem.DefaultParticleEmitVelocity = cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y + 120f));
                 s_xParticleSystem.DefaultParticleEmitPosition = (xEntity.Transform.Position + cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y + 120f)) * 10f);
 
             }
             else if (m_eParticleName == ParticleName.triboxsteam3)
             {
-                vVelocity = s_xParticleSystem.DefaultParticleEmitVelocity;
                 s_xParticleSystem.DefaultParticleEmitVelocity = cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y - 120f));
                 s_xParticleSystem.DefaultParticleEmitPosition = (xEntity.Transform.Position + cMath.GetForwardVector(MathHelper.ToRadians(xEntity.BaseParent.Transform.Rotation.Y - 120f)) * 10f);
             }
 
                 
             else{
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = m_xParent.Transform.Position;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
             if (!m_xParticleEffect.DrawThis)
             {
-                defaultPos = s_xParticleSystem.DefaultParticleEmitPosition;
                 defaultPos = vParticleHell;
                 s_xParticleSystem.DefaultParticleEmitPosition = defaultPos;
             }
