@@ -364,10 +364,9 @@ namespace LorroBex
 			// Display Below Character
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.166f;
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.5f;
-			Vector2 v2= new Vector2(fPlayerFreeWidth * 0.75f, fPlayerFreeHeight * 0.8f);
-			Vector2 v3= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight );
-			Vector2 v4= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
-			Vector2 v5 = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
+			Vector2 vCharacterSize= new Vector2(fPlayerFreeWidth * 0.75f, fPlayerFreeHeight * 0.8f);
+			Vector2 vBtnLayoutSize= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight );
+			Vector2 vReadySize = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
 
 			fPlayerPos_X = cGame.s_WindowWidth * 0.25f * (m_iPlayerIdx + 1) - cGame.s_WindowWidth*0.25f * 0.5f;
 			fPlayerPos_Y = cGame.s_WindowHeight*0.15f;
@@ -415,7 +414,7 @@ namespace LorroBex
 			xCharacterResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xCharacterResBarScene.AddBar();
 			xCharacterResBarScene.SetTextures(xCharacterResBarScene.m_iResBarCnt - 1, m_TexCharacter);
-			xCharacterResBarScene.SetSizeAll(v2);
+			xCharacterResBarScene.SetSizeAll(vCharacterSize);
 			xCharacterResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.2f));
 			//1
 			fPosX_Pro = 0;
@@ -430,13 +429,13 @@ namespace LorroBex
 			xBtnLayoutResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xBtnLayoutResBarScene.AddBar();
 			xBtnLayoutResBarScene.SetTextures(xBtnLayoutResBarScene.m_iResBarCnt - 1, m_TexBtnLayout);
-			xBtnLayoutResBarScene.SetSizeAll(v3);
+			xBtnLayoutResBarScene.SetSizeAll(vBtnLayoutSize);
 			xBtnLayoutResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.17f));
 			//2
 			xReadyResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xReadyResBarScene.AddBar();
 			xReadyResBarScene.SetTextures(xReadyResBarScene.m_iResBarCnt - 1, m_TexReady);
-			xReadyResBarScene.SetSizeAll(v5);
+			xReadyResBarScene.SetSizeAll(vReadySize);
 			// default readyscreen
 			xReadyResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.2f));
 			
@@ -446,12 +445,12 @@ namespace LorroBex
 			// ability info text
 			for (int i = m_xAbilityInfoText.Length - 1; i >= 0; --i)			
 			{
-				m_xAbilityInfoText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + fPIdxSpMar + v3.X - 120, cGame.s_WindowHeight*-0.74f - cGame.s_WindowHeight * -0.02f * i);
+				m_xAbilityInfoText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + fPIdxSpMar + vBtnLayoutSize.X - 120, cGame.s_WindowHeight*-0.74f - cGame.s_WindowHeight * -0.02f * i);
 			}
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.01f;
 			for (int i = m_xAbilityInfoLabelText.Length - 1; i >= 0; --i)		
 			{
-				m_xAbilityInfoLabelText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + v3.X - 230 - 11 * m_iPlayerIdx, cGame.s_WindowHeight * -0.74f - cGame.s_WindowHeight * -0.02f * i);
+				m_xAbilityInfoLabelText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + vBtnLayoutSize.X - 230 - 11 * m_iPlayerIdx, cGame.s_WindowHeight * -0.74f - cGame.s_WindowHeight * -0.02f * i);
 			}
 			//********************************************************************
 
