@@ -145,7 +145,7 @@ namespace LorroBex
                     if(m_AnimInstance.AnimationFinished)
                     {
                         m_iCurrentAnimation = -1;
-                        m_fPlaybackSpeed = 1f;
+                        m_fPlaybackSpeed = m_fOriginalPlaybackSpeed;
 
                         m_fWeightingValue = 0.03f;
                     }
