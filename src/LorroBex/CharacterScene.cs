@@ -103,15 +103,15 @@ namespace LorroBex
 			float fPlayerFreeHeight = cGame.s_WindowHeight * 0.477f;
 			float fPlayerPos_X = 0f;
 			float fPlayerPos_Y = 0f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.15f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.15f;
 			if (p_iPlayerIdx == 0)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.06f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.06f;
 			if (p_iPlayerIdx == 1)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.30f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.30f;
 			if (p_iPlayerIdx == 2)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.533f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.533f;
 			if (p_iPlayerIdx == 3)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.77f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.77f;
 			//8
 			// initera klasserna
 			m_TexMissile = new TexturedElement(new Vector2(fPlayerFreeWidth, fPlayerFreeHeight));
@@ -194,16 +194,16 @@ namespace LorroBex
 			// HALV GRAF skilllevels
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.0248f;
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.0325f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.3693f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.3693f;
 
 			if (p_iPlayerIdx == 0)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.1324f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.1324f;
 			if (p_iPlayerIdx == 1)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.3725f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.3725f;
 			if (p_iPlayerIdx == 2)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.605f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.605f;
 			if (p_iPlayerIdx == 3)
-				fPlayerPos_X = (float)cGame.s_WindowWidth * 0.842f;
+				fPlayerPos_X = cGame.s_WindowWidth * 0.842f;
 			//8
 			// initera klasserna 2-10
 			for (int i = 0; i < m_ax2To5.Count; i++)
@@ -222,7 +222,7 @@ namespace LorroBex
 			}
 
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.016f;
-			fPlayerPos_Y = (float)cGame.s_WindowHeight * 0.3513f;
+			fPlayerPos_Y = cGame.s_WindowHeight * 0.3513f;
 			for (int i = 0; i < m_ax2To10.Count; i++)
 			{
 				m_ax2To10[i].Size = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
@@ -364,10 +364,9 @@ namespace LorroBex
 			// Display Below Character
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.166f;
 			fPlayerFreeHeight = cGame.s_WindowHeight * 0.5f;
-			Vector2 v2= new Vector2(fPlayerFreeWidth * 0.75f, fPlayerFreeHeight * 0.8f);
-			Vector2 v3= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight );
-			Vector2 v4= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
-			Vector2 v5 = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
+			Vector2 vCharacterSize= new Vector2(fPlayerFreeWidth * 0.75f, fPlayerFreeHeight * 0.8f);
+			Vector2 vBtnLayoutSize= new Vector2(fPlayerFreeWidth, fPlayerFreeHeight );
+			Vector2 vReadySize = new Vector2(fPlayerFreeWidth, fPlayerFreeHeight);
 
 			fPlayerPos_X = cGame.s_WindowWidth * 0.25f * (m_iPlayerIdx + 1) - cGame.s_WindowWidth*0.25f * 0.5f;
 			fPlayerPos_Y = cGame.s_WindowHeight*0.15f;
@@ -415,7 +414,7 @@ namespace LorroBex
 			xCharacterResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xCharacterResBarScene.AddBar();
 			xCharacterResBarScene.SetTextures(xCharacterResBarScene.m_iResBarCnt - 1, m_TexCharacter);
-			xCharacterResBarScene.SetSizeAll(v2);
+			xCharacterResBarScene.SetSizeAll(vCharacterSize);
 			xCharacterResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.2f));
 			//1
 			fPosX_Pro = 0;
@@ -430,13 +429,13 @@ namespace LorroBex
 			xBtnLayoutResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xBtnLayoutResBarScene.AddBar();
 			xBtnLayoutResBarScene.SetTextures(xBtnLayoutResBarScene.m_iResBarCnt - 1, m_TexBtnLayout);
-			xBtnLayoutResBarScene.SetSizeAll(v3);
+			xBtnLayoutResBarScene.SetSizeAll(vBtnLayoutSize);
 			xBtnLayoutResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.17f));
 			//2
 			xReadyResBarScene = new ResBarOnePosScene(m_iPlayerIdx);
 			xReadyResBarScene.AddBar();
 			xReadyResBarScene.SetTextures(xReadyResBarScene.m_iResBarCnt - 1, m_TexReady);
-			xReadyResBarScene.SetSizeAll(v5);
+			xReadyResBarScene.SetSizeAll(vReadySize);
 			// default readyscreen
 			xReadyResBarScene.SetPositionAll(new Vector2(fWinWidth * fPosX_Pro, fWinHeight * 0.2f));
 			
@@ -446,12 +445,12 @@ namespace LorroBex
 			// ability info text
 			for (int i = m_xAbilityInfoText.Length - 1; i >= 0; --i)			
 			{
-				m_xAbilityInfoText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + fPIdxSpMar + v3.X - 120, cGame.s_WindowHeight*-0.74f - cGame.s_WindowHeight * -0.02f * i);
+				m_xAbilityInfoText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + fPIdxSpMar + vBtnLayoutSize.X - 120, cGame.s_WindowHeight*-0.74f - cGame.s_WindowHeight * -0.02f * i);
 			}
 			fPlayerFreeWidth = cGame.s_WindowWidth * 0.01f;
 			for (int i = m_xAbilityInfoLabelText.Length - 1; i >= 0; --i)		
 			{
-				m_xAbilityInfoLabelText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + v3.X - 230 - 11 * m_iPlayerIdx, cGame.s_WindowHeight * -0.74f - cGame.s_WindowHeight * -0.02f * i);
+				m_xAbilityInfoLabelText[i].Position = new Vector2(m_xPlayerActiveBar.Position.X + vBtnLayoutSize.X - 230 - 11 * m_iPlayerIdx, cGame.s_WindowHeight * -0.74f - cGame.s_WindowHeight * -0.02f * i);
 			}
 			//********************************************************************
 

@@ -31,7 +31,7 @@ namespace LorroBex
 
         public EntityType eType;
 
-        public bool bLOL = true;
+        public bool bDrawAdditive = true;
 
         protected static int m_iNrOfEntities = 0;
         protected static List<Entity> m_axReleaseEntities = new List<Entity>();
@@ -137,7 +137,7 @@ namespace LorroBex
             }
         }
 
-        public static void GreenMile()
+        public static void ReleaseTimedEntities()
         {
             for (int i = m_axEntityList.Count - 1; i >= 0; --i)
             {
@@ -308,16 +308,16 @@ namespace LorroBex
         public void Destroy()
         {
             //Only queue this object for release once
-            bool draebt = false;
+            bool bAlreadyQueued = false;
             foreach(Entity xEntity in m_axReleaseEntities)
             {
                 if (xEntity == this)
                 {
-                    draebt = true;
+                    bAlreadyQueued = true;
                 }
             }
 
-            if(!draebt)
+            if(!bAlreadyQueued)
             {
                 m_axReleaseEntities.Add(this);
                 m_bIsActive = false;
@@ -483,16 +483,16 @@ namespace LorroBex
         public void DestroyComponent(Component p_xComponent)
         {
             //Only queue this component for release once
-            bool draebt = false;
+            bool bAlreadyQueued = false;
             foreach (Component xComponent in m_axReleaseComponents)
             {
                 if (xComponent == p_xComponent)
                 {
-                    draebt = true;
+                    bAlreadyQueued = true;
                 }
             }
 
-            if (!draebt)
+            if (!bAlreadyQueued)
             {
                 m_axReleaseComponents.Add(p_xComponent);
             }
@@ -545,8 +545,8 @@ namespace LorroBex
             if (m_xTransform != null)
             {
                 //Check if outside of world bounds (levels)
-                if (System.Math.Abs(((TransformComponent)m_xTransform).Position.X - cLevel.s_xWorldBounds.vCenter.X) > 5200 ||
-                   System.Math.Abs(((TransformComponent)m_xTransform).Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 3000)
+                if (System.Math.Abs(m_xTransform.Position.X - cLevel.s_xWorldBounds.vCenter.X) > 5200 ||
+                   System.Math.Abs(m_xTransform.Position.Z - cLevel.s_xWorldBounds.vCenter.Z) > 3000)
                 {
                     m_bIsActive = false;
                     return true;
