@@ -128,11 +128,11 @@ namespace LorroBex
                 /// Do charge logic
                 m_fChargeTimeTick += p_xState.DeltaTimeSeconds; //Count charge time
 
-                for (int passchen = Globals.s_MissileData.iLevelSubLevels[iLevel] -1; passchen >= 0; passchen--)
+                for (int iSubLevel = Globals.s_MissileData.iLevelSubLevels[iLevel] -1; iSubLevel >= 0; iSubLevel--)
                 {
-                    if (m_fChargeTimeTick > Globals.s_MissileData.xMissileData[iLevel, passchen].fChargeTime)
+                    if (m_fChargeTimeTick > Globals.s_MissileData.xMissileData[iLevel, iSubLevel].fChargeTime)
                     {
-                        if (passchen == 1)
+                        if (iSubLevel == 1)
                         {
                             m_bUCharge = true;
 
@@ -170,21 +170,21 @@ namespace LorroBex
             base.CastAbility(); // Do cleanups in (super)ability base
 
             /// Figure out which entity to cast and with how much damage
-            for (int passchen = Globals.s_MissileData.iLevelSubLevels[iLevel] - 1; passchen >= 0; passchen--)
+            for (int iSubLevel = Globals.s_MissileData.iLevelSubLevels[iLevel] - 1; iSubLevel >= 0; iSubLevel--)
             {
-                if (m_fChargeTimeTick > Globals.s_MissileData.xMissileData[iLevel, passchen].fChargeTime)
+                if (m_fChargeTimeTick > Globals.s_MissileData.xMissileData[iLevel, iSubLevel].fChargeTime)
                 {
-                    if (passchen == 0)
+                    if (iSubLevel == 0)
                     {
                         m_xOwner.Audio.PlayCue("FXSMissileLevel1", false);
                     }
-                    if (passchen == 1)
+                    if (iSubLevel == 1)
                     {
                         m_xOwner.Audio.PlayCue("FXSMissileLevel3", false);
                         m_xOwner.Audio.ReleaseCue("FXSChargeLevel3");
                     }
 
-                    SetLevel(iLevel, passchen);
+                    SetLevel(iLevel, iSubLevel);
                     break;/// Go down the subs and try to find a match in chargetime, then set the next level down, load level as a new and break out if loop
                 }
             }
