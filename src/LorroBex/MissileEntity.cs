@@ -10,7 +10,7 @@ namespace LorroBex
 
         private Vector3 m_vOriginalPosition;
 
-        private float const_MissileXplosionTTL;
+        private float m_fExplosionTimeToLive;
         public bool m_bReflected = false;
 
         public MissileEntity(Entity p_xOwner, MissileData p_xMissileData)
@@ -18,7 +18,7 @@ namespace LorroBex
         {
 
             fTimeToLive = 6;
-            const_MissileXplosionTTL = (p_xMissileData.vScale.X * 0.05f) + 0.14f;
+            m_fExplosionTimeToLive = (p_xMissileData.vScale.X * 0.05f) + 0.14f;
             BaseParent = p_xOwner.BaseParent;
 
             eType = EntityType.Missile;
@@ -98,7 +98,7 @@ namespace LorroBex
             }
 
             Entity _missileXplosion = new Entity();
-            _missileXplosion.fTimeToLive = const_MissileXplosionTTL;
+            _missileXplosion.fTimeToLive = m_fExplosionTimeToLive;
             _missileXplosion.AddComponent(new TransformComponent(_missileXplosion, Transform.Position));
             _missileXplosion.AddComponent(new ParticleComponent(_missileXplosion, ParticleComponent.ParticleType.VelocityBillBoardParticles3D, ParticleComponent.ParticleName.MissileXplosion));
 
