@@ -54,7 +54,7 @@ namespace LorroBex
         public int m_iLevelPiecesHeight;
         public Vector2 m_vLevelPieceToGrab;
         private float m_fDelay;
-        private float m_fDelayTickTockOnTheClock = 0;
+        private float m_fDelayTick = 0;
         public int m_iGrabIndex = 0;
         public int iOldRand;
         private SteamSpawner m_xSteamSpawner;
@@ -112,7 +112,7 @@ namespace LorroBex
             randTimeGrabber = rand.Next(minTimeGrabber, maxTimeGrabber + 1);
 
             m_fDelay = 0.5f;
-            m_fDelayTickTockOnTheClock = 0f;
+            m_fDelayTick = 0f;
 
             this.AddState(State.SLEEP);
         }
@@ -152,15 +152,15 @@ namespace LorroBex
                 else if ((m_State & State.AWAY) == State.AWAY)
                 {
                     // play only evrey 'xx' seconds on the clock
-                    if (m_fDelayTickTockOnTheClock > m_fDelay)
+                    if (m_fDelayTick > m_fDelay)
                     {
                         m_xAudio.PlayCue("LVLStomperAway", false);
                         m_xAudio.ReleaseCue("LVLStomperStomp");
                         m_xAudio.ReleaseCue("LVLStomperDown");
         
-                        m_fDelayTickTockOnTheClock = 0;
+                        m_fDelayTick = 0;
                     }
-                    m_fDelayTickTockOnTheClock += p_xState.DeltaTimeSeconds;
+                    m_fDelayTick += p_xState.DeltaTimeSeconds;
                 }
 
                 else if ((m_State & State.SLEEP) == State.SLEEP)
