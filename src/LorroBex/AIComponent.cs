@@ -193,7 +193,7 @@ namespace LorroBex
             return min + (float)cMath.s_Random.NextDouble() * (max - min);
         }
 
-        private void ShootDatEmo(Xen.UpdateState p_xState)
+        private void ShootMissile(Xen.UpdateState p_xState)
         {
             if (this.getTargetDistance( this.m_xPlayer, this.m_xTargetPlayer ) <= 2400f)
             {
@@ -232,7 +232,7 @@ namespace LorroBex
             this.m_fShootTimer += p_xState.DeltaTimeSeconds;
         }
 
-        private void BombDatEmo(Xen.UpdateState p_xState)
+        private void ThrowGrenade(Xen.UpdateState p_xState)
         {
             if (this.getTargetDistance(this.m_xPlayer, this.m_xTargetPlayer) >= ((Player)this.m_xParent).PlayerAbilityComponent.RemoteMine.xRemoteMineData.fRange)
             {
@@ -440,8 +440,8 @@ namespace LorroBex
 
         private void Abilities(Xen.UpdateState p_xState)
         {
-            this.ShootDatEmo(p_xState);
-            this.BombDatEmo(p_xState);
+            this.ShootMissile(p_xState);
+            this.ThrowGrenade(p_xState);
             this.Melee(p_xState);
             this.Dash(p_xState);
             this.Lannefen(p_xState);
