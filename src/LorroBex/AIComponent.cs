@@ -38,7 +38,7 @@ namespace LorroBex
         private Vector2 m_vRandomDir;
         
         public bool bFoundSteam;
-        public SteamCloud vSteamPosition;
+        public SteamCloud xSteamCloud;
 
         private float m_fUpdate;
         
