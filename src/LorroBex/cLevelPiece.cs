@@ -33,7 +33,7 @@ namespace LorroBex
 
             eType = EntityType.LevelPiece;
             int iTexNumber = 0;
-            string sTest="";
+            string sModelName="";
             switch (iTexSpecifier++)
             {
                 case 0:
@@ -98,10 +98,10 @@ namespace LorroBex
                     iTexSpecifier = 0;
                     break;
             }
-                sTest = "Models/Level Pieces/LevelModels/" + iTexNumber + "alp_C_textured";
+                sModelName = "Models/Level Pieces/LevelModels/" + iTexNumber + "alp_C_textured";
 
             AddComponent(new TransformComponent(this, new Microsoft.Xna.Framework.Vector3(0, 0, 0)));
-            AddComponent(new MeshComponent(this, sTest));
+            AddComponent(new MeshComponent(this, sModelName));
             AddComponent(new MoveComponent(this,0.5f));
 
             AddComponent(new LorroBex.MaterialShaderComponent(this));
