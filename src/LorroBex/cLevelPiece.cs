@@ -286,16 +286,16 @@ namespace LorroBex
 
             if (SteamMachine.s_iSteamMachineCount < 3)
             {
-                int lreal;
+                int iSteamMachineRoll;
                 if (SteamMachine.s_iLevelPiecesNotSpawnedSteamMachineCount > 3)
                 {
-                    lreal = 0;
+                    iSteamMachineRoll = 0;
                 }
                 else
                 {
-                     lreal = cMath.s_Random.Next(0, 2);
+                     iSteamMachineRoll = cMath.s_Random.Next(0, 2);
                 }
-                if (lreal == 0)
+                if (iSteamMachineRoll == 0)
                 {
 
                     if (m_xAlignment == LevelAlignment.Top || m_xAlignment == LevelAlignment.Bottom || m_xAlignment == LevelAlignment.Right || m_xAlignment == LevelAlignment.Left)
