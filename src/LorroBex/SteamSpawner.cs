@@ -48,11 +48,11 @@ namespace LorroBex
 
         public void SpawnSteam()
         {
-            Entity xTest2 = new Entity();
-            xTest2.fTimeToLive = 3.7f;
-            xTest2.AddComponent(new TransformComponent(xTest2, 
+            Entity xSteamParticles = new Entity();
+            xSteamParticles.fTimeToLive = 3.7f;
+            xSteamParticles.AddComponent(new TransformComponent(xSteamParticles, 
                 new Vector3(m_vCurrentSpawnPosition.X, m_vCurrentSpawnPosition.Y - 270f, m_vCurrentSpawnPosition.Z)));
-            xTest2.AddComponent(new ParticleComponent(xTest2, ParticleComponent.ParticleType.BillBoardParticles3D,
+            xSteamParticles.AddComponent(new ParticleComponent(xSteamParticles, ParticleComponent.ParticleType.BillBoardParticles3D,
                  ParticleComponent.ParticleName.StomperSteam));
 
             new SteamCloud(m_vCurrentSpawnPosition - new Vector3(75, 350, 0), new Vector3(650, 50, 650), 3.7f);
