@@ -164,14 +164,14 @@ namespace LorroBex
                     m_fTipNextLetterTimeTick += p_xState.DeltaTimeSeconds;
                 }
 
-                string sWithoutFullStop;
-                sWithoutFullStop = m_xCurrentTipsText.Text;
+                string sShownText;
+                sShownText = m_xCurrentTipsText.Text;
                 m_xCurrentTipsText.Text = m_asTips[m_iCurrentTip];
 
                 m_xCurrentTipsText.Position = new Vector2(cGame.s_WindowWidth * 0.5f - m_xCurrentTipsText.Size.X * 0.5f, cGame.s_WindowHeight * -0.9f);
                 backgroundContainer.Position = new Vector2(cGame.s_WindowWidth * 0.5f - m_xCurrentTipsText.Size.X * 0.5f - 30, cGame.s_WindowHeight - m_xCurrentTipsText.Position.Y * -1 - m_xCurrentTipsText.Size.Y - 2);
                 backgroundContainer.Size = new Vector2(m_xCurrentTipsText.Size.X + 60, m_xCurrentTipsText.Size.Y + 10);
-                m_xCurrentTipsText.Text = sWithoutFullStop;
+                m_xCurrentTipsText.Text = sShownText;
             }
 		}
 
