@@ -617,13 +617,13 @@ namespace LorroBex
                 Knockback(p_xEntity.Transform.Position, KnockBackDistance);
                 float fTrueDamage = ((MissileEntity)p_xEntity).xMissileData.fDamage - ((MissileEntity)p_xEntity).xMissileData.fDamage * fClampedDist;
                 AddHealth(-fTrueDamage);
-                int iTemp = System.Convert.ToInt16(fTrueDamage);
+                int iDamage = System.Convert.ToInt16(fTrueDamage);
                 //never count negative damage
-                if(iTemp < 0)
-                    iTemp = 1;
+                if(iDamage < 0)
+                    iDamage = 1;
 
                 m_xAudio.PlayCue("FXSMeleeHurt", false);            
-                ((Player)p_xEntity.BaseParent).xPlayerData.iPlayerDamageDone += iTemp;       
+                ((Player)p_xEntity.BaseParent).xPlayerData.iPlayerDamageDone += iDamage;       
                 DeactivateAllAbilities();
                 
             }
