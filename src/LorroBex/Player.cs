@@ -881,28 +881,28 @@ namespace LorroBex
 
         public void KillXYZ()
         {
-            bool besides = false;
+            bool bOutOfBounds = false;
             if (this.Transform.Position.X < -1000)
             {
                 m_xTransform.SetX(-995);
-                besides = true;
+                bOutOfBounds = true;
             }
             else if (this.Transform.Position.X > 4000)
             {
                 m_xTransform.SetX(3995);
-                besides = true;
+                bOutOfBounds = true;
             }
             if (this.Transform.Position.Z < -1000)
             {
                 m_xTransform.SetZ(-995);
-                besides = true;
+                bOutOfBounds = true;
             }
             else if (this.Transform.Position.Z > 3250)
             {
                 m_xTransform.SetZ(3245f);
-                besides = true;
+                bOutOfBounds = true;
             }
-            if (besides)
+            if (bOutOfBounds)
                 return;
 
 
