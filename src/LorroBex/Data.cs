@@ -499,16 +499,16 @@ namespace LorroBex
             iLevelsCnt = GetLevels();
             iSubLevelsCnt = GetSubLevels();
             iLevelSubLevels = new int[iLevelsCnt];
-            int iTemp = 0;
+            int iMaxSubLevels = 0;
             for (int i = 0; i < iLevelsCnt; i++)
             {
                 iLevelSubLevels[i] = iSubLevelsCnt[i];                
-                if (iTemp < iSubLevelsCnt[i])
+                if (iMaxSubLevels < iSubLevelsCnt[i])
                 {
-                    iTemp = iSubLevelsCnt[i];
+                    iMaxSubLevels = iSubLevelsCnt[i];
                 }
             }
-            xMissileData = new MissileData[iLevelsCnt, iTemp];
+            xMissileData = new MissileData[iLevelsCnt, iMaxSubLevels];
             LoadData();
         }
         public int GetLevels()
