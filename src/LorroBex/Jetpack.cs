@@ -212,7 +212,7 @@ namespace LorroBex
         public void UpdAutoJetpack(UpdateState p_xState)
         {
             if (m_xOwner.Animation != null)
-                m_xOwner.Animation.PlayLoopingAnim(21);
+                m_xOwner.Animation.PlayLoopingAnim((int)AnimationComponent.Anim.JETPACK);
 
             if (m_fAutoActivateTimeTick > m_fAutoActivateTime)
             {

@@ -151,7 +151,7 @@ namespace LorroBex
             if (p_xState == null)
             {
                 new MeleeEntity(m_xOwner, xMeleeData);
-                m_xOwner.Animation.PlayAnim(13);
+                m_xOwner.Animation.PlayAnim((int)AnimationComponent.Anim.MELEE_ONE);
                 m_xOwner.Animation.PlaybackSpeed = 2f;
 
                 m_xOwner.addState(null, Player.PlayerState.SILENCED, -1);
@@ -169,7 +169,7 @@ namespace LorroBex
                         new MeleeEntity(m_xOwner, xMeleeData);
 
                         // add animation
-                        m_xOwner.Animation.PlayAnim(13 + m_iHitCnt);
+                        m_xOwner.Animation.PlayAnim((int)AnimationComponent.Anim.MELEE_ONE + m_iHitCnt);
                         m_xOwner.Animation.PlaybackSpeed = 2f;
                         m_xOwner.Animation.WeightingValue = 0.06f;
                     }

@@ -106,7 +106,7 @@ namespace LorroBex
                 return;
             }
 
-            m_xOwner.Animation.PlayAnim(22);
+            m_xOwner.Animation.PlayAnim((int)AnimationComponent.Anim.GRENADE_THROW);
             m_xOwner.Animation.PlaybackSpeed = 2f;
             base.Activate();
         }
