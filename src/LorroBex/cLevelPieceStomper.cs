@@ -333,7 +333,7 @@ namespace LorroBex
                 smoke.fTimeToLive = 0.7f;
                 smoke.AddComponent( new TransformComponent( smoke, new Vector3( Transform.Position.X, Transform.Position.Y - 400, Transform.Position.Z ) ) );
                 smoke.AddComponent( new ParticleComponent( smoke, ParticleComponent.ParticleType.BillBoardParticles3D, ParticleComponent.ParticleName.Stomper ) );
-                this.AddComponent(new TimerComponent(this, StopWaiting, 1f));
+                this.AddComponent(new TimerComponent(this, StopWaiting, m_fAnimationWaitTimer));
 
                 CameraHandler.doShake();
             }
