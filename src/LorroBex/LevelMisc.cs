@@ -37,9 +37,9 @@ namespace LorroBex
             //ConveyorBelt
             Vector3 fmPosition = new Vector3(500, 300, 400);
             AddComponent(new TransformComponent(this, fmPosition));
-            MistParticles = new ParticleComponent((Entity)this, ParticleComponent.ParticleType.BillBoardParticles3D, ParticleComponent.ParticleName.Mist);
+            MistParticles = new ParticleComponent(this, ParticleComponent.ParticleType.BillBoardParticles3D, ParticleComponent.ParticleName.Mist);
             this.AddComponent(MistParticles);
-            this.AddComponent(new ParticleComponent((Entity)this, ParticleComponent.ParticleType.BillBoardParticles3D, ParticleComponent.ParticleName.Fog));
+            this.AddComponent(new ParticleComponent(this, ParticleComponent.ParticleType.BillBoardParticles3D, ParticleComponent.ParticleName.Fog));
             lightDrone1 = new LightDrone(false);
             lightDrone2 = new LightDrone(false);
 		}

@@ -60,7 +60,7 @@ namespace LorroBex
 
             AddComponent(new AnimationComponent(this));
             AddComponent(new PhysicsComponent(this));
-            AddComponent(new ColliderComponent((Entity)this));
+            AddComponent(new ColliderComponent(this));
             BaseParent = p_xParent;
 
             m_xStringID = "Steam";
@@ -146,7 +146,7 @@ namespace LorroBex
                 new SteamCloud(m_xTransform.Position + new Vector3(0, 100, 0),
                     new Vector3(210, 500, 460), SPAWN_STEAM_DURATION);
 
-                AddComponentAfterUpdate(new ParticleComponent((Entity)this, ParticleComponent.ParticleType.BillBoardParticles3D,
+                AddComponentAfterUpdate(new ParticleComponent(this, ParticleComponent.ParticleType.BillBoardParticles3D,
                  ParticleComponent.ParticleName.SteamMachineSteam2));
 
 
@@ -158,7 +158,7 @@ namespace LorroBex
                 new SteamCloud(m_xTransform.Position + new Vector3(0, 100, 0),
                     new Vector3(400, 500, 290), SPAWN_STEAM_DURATION);
 
-                AddComponentAfterUpdate(new ParticleComponent((Entity)this, ParticleComponent.ParticleType.BillBoardParticles3D,
+                AddComponentAfterUpdate(new ParticleComponent(this, ParticleComponent.ParticleType.BillBoardParticles3D,
                  ParticleComponent.ParticleName.SteamMachineSteam));
 
 
@@ -175,7 +175,7 @@ namespace LorroBex
         public override void KillXYZ()
         {
             if (CheckWorldBounds())
-                Entity.m_axReleaseEntities.Add((Entity)this);
+                Entity.m_axReleaseEntities.Add(this);
         }
 
         public override void Release()

@@ -104,7 +104,7 @@ namespace LorroBex
             temp2.AddComponent(new ParticleComponent(temp2, ParticleComponent.ParticleType.VelocityBillBoardParticles3D,
              ParticleComponent.ParticleName.Ulti3));
 
-            AddComponent(new ColliderComponent((Entity)this));
+            AddComponent(new ColliderComponent(this));
             m_xUlt1 = new UltimateCollision(this, m_xTransform.Position, Vector3.One * 350.0f, m_xUltimateData, m_xOwner.Lannefen);
             m_xUlt2 = new UltimateCollision(this, m_xTransform.Position, Vector3.One * 600.0f, m_xUltimateData, m_xOwner.Lannefen);
             m_xUlt2.iCollIdx = 1;

@@ -106,7 +106,7 @@ namespace LorroBex
 
             AddComponent(new LorroBex.MaterialShaderComponent(this));
             Transform.Scale = new Microsoft.Xna.Framework.Vector3(1.5f, 1f, 1.5f);
-            AddComponent(new ColliderComponent((Entity)this));
+            AddComponent(new ColliderComponent(this));
 
 
             m_bGettingGrabbed = false;

@@ -365,7 +365,7 @@ namespace LorroBex
 
         public void RemoveState(State state)
         {
-            this.m_State = (State)((int)this.m_State & (~(int)state));
+            this.m_State = this.m_State & ~state;
         }
 
         public override void Release()
