@@ -92,8 +92,6 @@ namespace LorroBex
 
         public override void HandleCollision(Entity p_xEntity)
         {
-            Entity other = p_xEntity.BaseParent;
-            Entity thisM = BaseParent;
         }
 
         public bool CullTest(ICuller culler) { return true; }

@@ -189,7 +189,7 @@ namespace LorroBex
                 }
             }
 
-            MissileEntity misentity = new MissileEntity(m_xOwner ,xMissileData);
+            new MissileEntity(m_xOwner ,xMissileData);
         }
 
         public override void Release()

@@ -369,10 +369,8 @@ namespace LorroBex
             {
                 Entity xNewEnt = new Entity();        
                 xNewEnt.fTimeToLive = 7.7f;                
-                TransformComponent xTransformClone = new TransformComponent(xNewEnt, m_vDeathPos);               
-                xNewEnt.AddComponent(xTransformClone);
-                ParticleComponent xComponentClone = new ParticleComponent(xNewEnt, ParticleComponent.ParticleType.VelocityBillBoardParticles3D, ParticleComponent.ParticleName.Death);                
-                xNewEnt.AddComponent(xComponentClone);
+                xNewEnt.AddComponent(new TransformComponent(xNewEnt, m_vDeathPos));
+                xNewEnt.AddComponent(new ParticleComponent(xNewEnt, ParticleComponent.ParticleType.VelocityBillBoardParticles3D, ParticleComponent.ParticleName.Death));
                 spawnDeathParticle = false;
 
                 if (m_ePlayerIndex == PlayerIndex.One)

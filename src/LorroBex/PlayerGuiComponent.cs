@@ -326,14 +326,13 @@ namespace LorroBex
 		
 		private void SetPercentAll(float p_fPercent)
 		{
-			float fPercent = p_fPercent;
-			m_xHealthBar.SetPercent(fPercent);
-			m_xLannefenBar.SetPercent(fPercent);
+			m_xHealthBar.SetPercent(p_fPercent);
+			m_xLannefenBar.SetPercent(p_fPercent);
 			
-			m_xHealthGlowBar.SetPercent(fPercent);
-			m_xLannefenGlowBar.SetPercent(fPercent);
+			m_xHealthGlowBar.SetPercent(p_fPercent);
+			m_xLannefenGlowBar.SetPercent(p_fPercent);
 	
-			m_xBackgroundBar.SetPercent(fPercent);
+			m_xBackgroundBar.SetPercent(p_fPercent);
 		}
 		#region IEntity Members
 		public override void Release ()
