@@ -24,9 +24,7 @@ namespace LorroBex
         {
             if (bFollowParent && m_xTransform != null &&
                 BaseParent != null &&
-                BaseParent.Transform != null &&
-                BaseParent.Transform != null &&
-                m_xTransform != null)
+                BaseParent.Transform != null)
             {
                 m_xTransform.Position = BaseParent.Transform.Position;
             }
