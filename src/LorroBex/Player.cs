@@ -369,10 +369,8 @@ namespace LorroBex
             {
                 Entity xNewEnt = new Entity();        
                 xNewEnt.fTimeToLive = 7.7f;                
-                TransformComponent xTransformClone = new TransformComponent(xNewEnt, m_vDeathPos);               
-                xNewEnt.AddComponent(xTransformClone);
-                ParticleComponent xComponentClone = new ParticleComponent(xNewEnt, ParticleComponent.ParticleType.VelocityBillBoardParticles3D, ParticleComponent.ParticleName.Death);                
-                xNewEnt.AddComponent(xComponentClone);
+                xNewEnt.AddComponent(new TransformComponent(xNewEnt, m_vDeathPos));
+                xNewEnt.AddComponent(new ParticleComponent(xNewEnt, ParticleComponent.ParticleType.VelocityBillBoardParticles3D, ParticleComponent.ParticleName.Death));
                 spawnDeathParticle = false;
 
                 if (m_ePlayerIndex == PlayerIndex.One)
@@ -617,13 +615,13 @@ namespace LorroBex
                 Knockback(p_xEntity.Transform.Position, KnockBackDistance);
                 float fTrueDamage = ((MissileEntity)p_xEntity).xMissileData.fDamage - ((MissileEntity)p_xEntity).xMissileData.fDamage * fClampedDist;
                 AddHealth(-fTrueDamage);
-                int iTemp = System.Convert.ToInt16(fTrueDamage);
+                int iDamage = System.Convert.ToInt16(fTrueDamage);
                 //never count negative damage
-                if(iTemp < 0)
-                    iTemp = 1;
+                if(iDamage < 0)
+                    iDamage = 1;
 
                 m_xAudio.PlayCue("FXSMeleeHurt", false);            
-                ((Player)p_xEntity.BaseParent).xPlayerData.iPlayerDamageDone += iTemp;       
+                ((Player)p_xEntity.BaseParent).xPlayerData.iPlayerDamageDone += iDamage;       
                 DeactivateAllAbilities();
                 
             }
@@ -881,28 +879,28 @@ namespace LorroBex
 
         public void KillXYZ()
         {
-            bool besides = false;
+            bool bOutOfBounds = false;
             if (this.Transform.Position.X < -1000)
             {
                 m_xTransform.SetX(-995);
-                besides = true;
+                bOutOfBounds = true;
             }
             else if (this.Transform.Position.X > 4000)
             {
                 m_xTransform.SetX(3995);
-                besides = true;
+                bOutOfBounds = true;
             }
             if (this.Transform.Position.Z < -1000)
             {
                 m_xTransform.SetZ(-995);
-                besides = true;
+                bOutOfBounds = true;
             }
             else if (this.Transform.Position.Z > 3250)
             {
                 m_xTransform.SetZ(3245f);
-                besides = true;
+                bOutOfBounds = true;
             }
-            if (besides)
+            if (bOutOfBounds)
                 return;
 
 

@@ -33,7 +33,7 @@ namespace LorroBex
 
             eType = EntityType.LevelPiece;
             int iTexNumber = 0;
-            string sTest="";
+            string sModelName="";
             switch (iTexSpecifier++)
             {
                 case 0:
@@ -98,15 +98,15 @@ namespace LorroBex
                     iTexSpecifier = 0;
                     break;
             }
-                sTest = "Models/Level Pieces/LevelModels/" + iTexNumber + "alp_C_textured";
+                sModelName = "Models/Level Pieces/LevelModels/" + iTexNumber + "alp_C_textured";
 
             AddComponent(new TransformComponent(this, new Microsoft.Xna.Framework.Vector3(0, 0, 0)));
-            AddComponent(new MeshComponent(this, sTest));
+            AddComponent(new MeshComponent(this, sModelName));
             AddComponent(new MoveComponent(this,0.5f));
 
             AddComponent(new LorroBex.MaterialShaderComponent(this));
             Transform.Scale = new Microsoft.Xna.Framework.Vector3(1.5f, 1f, 1.5f);
-            AddComponent(new ColliderComponent((Entity)this));
+            AddComponent(new ColliderComponent(this));
 
 
             m_bGettingGrabbed = false;
@@ -286,16 +286,16 @@ namespace LorroBex
 
             if (SteamMachine.s_iSteamMachineCount < 3)
             {
-                int lreal;
+                int iSteamMachineRoll;
                 if (SteamMachine.s_iLevelPiecesNotSpawnedSteamMachineCount > 3)
                 {
-                    lreal = 0;
+                    iSteamMachineRoll = 0;
                 }
                 else
                 {
-                     lreal = cMath.s_Random.Next(0, 2);
+                     iSteamMachineRoll = cMath.s_Random.Next(0, 2);
                 }
-                if (lreal == 0)
+                if (iSteamMachineRoll == 0)
                 {
 
                     if (m_xAlignment == LevelAlignment.Top || m_xAlignment == LevelAlignment.Bottom || m_xAlignment == LevelAlignment.Right || m_xAlignment == LevelAlignment.Left)
