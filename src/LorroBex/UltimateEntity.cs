@@ -90,18 +90,18 @@ namespace LorroBex
             m_xOwner.PlayerAbilityComponent.Ultimate.ExplodeSound();
 
             //Explosion Particles
-            Entity temp1 = new Entity();
-            temp1.fTimeToLive = 2.7f;
-            temp1.AddComponent(new TransformComponent(temp1, Transform.Position));
-            temp1.AddComponent(new ParticleComponent(temp1, ParticleComponent.ParticleType.BillBoardParticles3D,
+            Entity xExplosionParticles = new Entity();
+            xExplosionParticles.fTimeToLive = 2.7f;
+            xExplosionParticles.AddComponent(new TransformComponent(xExplosionParticles, Transform.Position));
+            xExplosionParticles.AddComponent(new ParticleComponent(xExplosionParticles, ParticleComponent.ParticleType.BillBoardParticles3D,
              ParticleComponent.ParticleName.Disturbance));
-            temp1.AddComponent(new ParticleComponent(temp1, ParticleComponent.ParticleType.BillBoardParticles3D,
+            xExplosionParticles.AddComponent(new ParticleComponent(xExplosionParticles, ParticleComponent.ParticleType.BillBoardParticles3D,
              ParticleComponent.ParticleName.Ulti));
 
-            Entity temp2 = new Entity();
-            temp2.fTimeToLive = 0.45f;
-            temp2.AddComponent(new TransformComponent(temp2, Transform.Position));
-            temp2.AddComponent(new ParticleComponent(temp2, ParticleComponent.ParticleType.VelocityBillBoardParticles3D,
+            Entity xExplosionBurst = new Entity();
+            xExplosionBurst.fTimeToLive = 0.45f;
+            xExplosionBurst.AddComponent(new TransformComponent(xExplosionBurst, Transform.Position));
+            xExplosionBurst.AddComponent(new ParticleComponent(xExplosionBurst, ParticleComponent.ParticleType.VelocityBillBoardParticles3D,
              ParticleComponent.ParticleName.Ulti3));
 
             AddComponent(new ColliderComponent(this));
